@@ -1,0 +1,5 @@
+namespace EasyScript {
+    public abstract class EasyAstNode {
+        public abstract void GenerateAsm(EasyCompiler compiler);
+    }
+}

@@ -1,0 +1,15 @@
+namespace EasyScript
+{
+    public class ExpressionAnd : ExpressionBinary
+    {
+        public override void GenerateAsm(EasyCompiler compiler)
+        {
+            compiler.GenerateAsm(this);
+        }
+
+        protected override string Symbol()
+        {
+            return "&&";
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace EasyScript
+{
+    public class ExpressionGreaterEqual : ExpressionBinary
+    {
+        public override void GenerateAsm(EasyCompiler compiler)
+        {
+            compiler.GenerateAsm(this);
+        }
+
+        protected override string Symbol()
+        {
+            return ">=";
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace EasyScript
+{
+    public class StatementGoto : Statement
+    {
+        public override void GenerateAsm(EasyCompiler compiler)
+        {
+            compiler.GenerateAsm(this);
+        }
+
+        public string Name { get; set; }
+
+        public override string ToString()
+        {
+            return "goto " + this.Name + ";";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace EasyScript
+{
+    public class EasyError
+    {
+        private int Line { get; set; }
+
+        private string Description { get; set; }
+    }
+}

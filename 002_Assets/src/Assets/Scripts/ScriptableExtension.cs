@@ -1,0 +1,6 @@
+using EasyScript;
+
+public class ScriptableExtension
+{
+    public EasyProgram Script { get; set; }
+}

@@ -1,0 +1,4 @@
+namespace MinigameCrossedWords
+{
+    public enum Direction { Horizontal, Vertical, None }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace JetBrains.Annotations
+{
+    [Flags]
+    public enum ImplicitUseKindFlags
+    {
+        Default = 7,
+        Access = 1,
+        Assign = 2,
+        InstantiatedWithFixedConstructorSignature = 4,
+        InstantiatedNoFixedConstructorSignature = 8
+    }
+
+    [Flags]
+    public enum ImplicitUseTargetFlags
+    {
+        Default = 1,
+        Itself = 1,
+        Members = 2,
+        WithMembers = 3
+    }
+}
