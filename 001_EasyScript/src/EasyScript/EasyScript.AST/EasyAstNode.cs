@@ -29,6 +29,10 @@ namespace EasyScript
 
     public class ExpressionLocalizableString : Expression
     {
+        public ExpressionLocalizableString(string value)
+        {
+            this.Value = value;
+        }
         public override void GenerateAsm(EasyCompiler compiler)
         {
             compiler.GenerateAsm(this);

@@ -1,5 +1,0 @@
-namespace EasyScript {
-    public abstract class EasyAstNode {
-        public abstract void GenerateAsm(EasyCompiler compiler);
-    }
-}
