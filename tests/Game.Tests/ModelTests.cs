@@ -10,6 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+    using HorizontalAlignment = Obrerix.Model.HorizontalAlignment;
+
     public class ModelTests
     {
         private static ScenarioModel BuildScenario()

@@ -5,7 +5,7 @@ using UnityEngine;
 public class MinigamesBoxes : MonoBehaviour
 {
     public TextAsset mapData;
-    private readonly Dictionary<string, Sprite> spriteData = new Dictionary<string, Sprite>();
+    private readonly Dictionary<string, UnityEngine.Sprite> spriteData = new Dictionary<string, UnityEngine.Sprite>();
     public string[] tileChars;
     public Texture2D tileTexture;
     public int tileSize = 64;
@@ -28,7 +28,7 @@ public class MinigamesBoxes : MonoBehaviour
                 var spriteRect = new Rect(x*tileSize, (textureHeight - 1 - y)*tileSize, tileSize, tileSize);
                     //regiao do sprite na textura
                 // create a sprite with a specific area within the source texture. RETORNA SPRITE COM A REGIAO DA TEXTURA SELECIONADO
-                spriteData[spriteDataKey] = Sprite.Create(tileTexture, spriteRect, Vector2.zero, tileSize);
+                spriteData[spriteDataKey] = UnityEngine.Sprite.Create(tileTexture, spriteRect, Vector2.zero, tileSize);
             }
         }
     }

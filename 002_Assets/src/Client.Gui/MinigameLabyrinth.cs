@@ -1,10 +1,9 @@
-namespace MinigameLabyrinth
-{
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
 
+    using Obrerix.Proto;
     using UnityEngine;
 
     [Serializable]
@@ -64,6 +63,8 @@ namespace MinigameLabyrinth
             return locStr;
         }
     }
+namespace MinigameLabyrinth
+{
 
     public class MinigameLabyrinth : MonoBehaviour
     {
@@ -407,23 +408,11 @@ namespace MinigameLabyrinth
 
         private void UpdateTimerLabel()
         {
-            if (this.timer * 100 > 100)
-            {
-                this.timer = 0;
-                this.seconds++;
-            }
+            this.mins = (int)this.timer / 60;
+            this.seconds = (int)this.timer % 60;
+            this.miliseconds = (int)(this.timer * 100) % 100;
 
-            if (this.seconds > 60)
-            {
-                this.seconds = 0;
-                this.mins++;
-            }
-
-            this.miliseconds = (int)(this.timer * 100);
-
-            var ts = new TimeSpan(this.mins, this.seconds, this.miliseconds);
-
-            var timeText = ts.ToString();
+            var timeText = string.Format("{0:00}:{1:00}:{2:00}", this.mins, this.seconds, this.miliseconds);
 
             this.timerLabel.Text = timeText;
         }

@@ -4,6 +4,7 @@ namespace MinigameWordsoup
     using System.Collections.Generic;
     using System.Linq;
     using JetBrains.Annotations;
+    using Obrerix.Proto;
     using UnityEngine;
 
     public class MinigameWordsoup : MonoBehaviour

@@ -81,7 +81,7 @@ public class Scores
         return GetChallenge(id) != null;
     }
 
-    public void SetScore(string id, float value, bool overwrite)
+    public void SetScore(string id, float value, bool overwrite = false)
     {
         if (!IsChallenge(id)) {
             return;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EasyScript;
-using Obrerix.Data.Serializer;
 using UnityEngine;
 
 public class ChoicesOverlay : Overlay

@@ -20,4 +20,13 @@ namespace JetBrains.Annotations
         Members = 2,
         WithMembers = 3
     }
+
+    /// <summary>
+    /// Marks a symbol that is used without a visible reference (by the engine, by reflection),
+    /// so that inspections don't report it as unused.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class UsedImplicitlyAttribute : Attribute
+    {
+    }
 }

@@ -1,5 +1,5 @@
 public enum AvatarType { Narrator, Me, Doodad }
-public enum ButtonMode { Push, Toggle, Manual }
+public enum ButtonMode { Press, Toggle, Manual }
 public enum Orientation { Horizontal, Vertical }
 public enum HorizontalAlignment { Left, Center, Right }
 public enum VerticalAlignment { Top, Middle, Bottom }

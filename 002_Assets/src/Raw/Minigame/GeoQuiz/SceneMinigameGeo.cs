@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
+using Obrerix.Proto;
 using UnityEngine;
 
 namespace MinigameGeo {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Obrerix.Proto;
 using UnityEngine;
 
 namespace MinigameHangingMan {

@@ -48,6 +48,11 @@ namespace SpriteAnimations
         /// A random frame is chosen each time; stopping returns to the first frame.
         /// </summary>
         [ProtoEnum]
-        Talk = 6
+        Talk = 6,
+
+        /// <summary>
+        /// Frames are played in order once: the name the game's doodads use for <see cref="Once"/>.
+        /// </summary>
+        TimeLine = Once
     }
 }

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Obrerix.Core;
 using Obrerix.Data;
-using Obrerix.Log;
 using Obrerix.Model;
-using Obrerix.Model.Common;
 using UnityEngine;
 
 namespace Obrerix.Proto

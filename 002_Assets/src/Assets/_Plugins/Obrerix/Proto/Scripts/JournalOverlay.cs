@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Obrerix.Core;
 using Obrerix.Data;
 using Obrerix.Model;
 using UnityEngine;
