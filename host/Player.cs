@@ -30,13 +30,14 @@ namespace Host
         public static bool Tap(string name)
         {
             var target = Find(name);
-            if (target == null)
+            var entity = target == null ? RoomView.Find(name) : null;
+            if (target == null && entity == null)
             {
                 return false;
             }
 
-            var rect = ScreenRect(target);
-            Tap(rect.center.x, rect.center.y);
+            var centre = Centre(target != null ? ScreenRect(target) : entity.Value);
+            Tap(centre.x, centre.y);
             return true;
         }
 
@@ -146,23 +147,23 @@ namespace Host
             {
                 var rect = ScreenRect(item.Item1);
                 text.Append(' ', 2 * (item.Item2.Count(c => c == '/') - 1)).AppendFormat(CultureInfo.InvariantCulture,
-                    "{0} {1:0},{2:0} {3:0}x{4:0}{5}\n", item.Item1.name, rect.x, rect.y, rect.width, rect.height, Describe(item.Item1));
+                    "{0} {1},{2} {3}x{4}{5}\n", item.Item1.name, Mathf.RoundToInt(rect.x), Mathf.RoundToInt(rect.y), Mathf.RoundToInt(rect.width), Mathf.RoundToInt(rect.height), Describe(item.Item1));
             }
 
-            return text.ToString().TrimEnd();
+            return (text + RoomView.Dump()).TrimEnd();
         }
 
         /// <summary>
         ///     The first visible GUI object, in the order dump lists them, with its centre on screen
-        ///     and that name, or path ending ("Parent/Child"), or sprite (off, on or localized).
+        ///     and that name, or path ending ("Parent/Child"), or sprite (off, on or localized), or text.
         /// </summary>
         public static GuiObject Find(string name)
         {
             var screen = new Rect(0, 0, Screen.width, Screen.height);
             return Engine.RootObjects.SelectMany(root => Visible(root.transform, ""))
-                .Where(o => o.Item2.EndsWith("/" + name) || IsSprite(o.Item1, name))
+                .Where(o => o.Item2.EndsWith("/" + name) || Shows(o.Item1, name))
                 .Select(o => o.Item1)
-                .FirstOrDefault(o => screen.Contains(ScreenRect(o).center));
+                .FirstOrDefault(o => screen.Contains(Round(Centre(ScreenRect(o)))));
         }
 
         /// <summary>The object's rectangle in screen pixels, y from the top.</summary>
@@ -174,11 +175,14 @@ namespace Host
             float height = camera.orthographicSize * 2;
             float width = height * camera.aspect;
             float scale = Screen.height / height;
-            return new Rect(
+            var rect = new Rect(
                 (world.x - centre.x + width / 2) * scale,
                 (centre.y + height / 2 - world.yMax) * scale,
                 world.width * scale,
                 world.height * scale);
+
+            // A box given a negative size spans the other way from its position.
+            return Rect.MinMaxRect(Mathf.Min(rect.x, rect.xMax), Mathf.Min(rect.y, rect.yMax), Mathf.Max(rect.x, rect.xMax), Mathf.Max(rect.y, rect.yMax));
         }
 
         private static string Describe(GuiObject gui)
@@ -190,6 +194,12 @@ namespace Host
             {
                 detail = string.IsNullOrEmpty(label.Text) ? string.Empty : " \"" + label.Text.Replace("\n", "\\n") + "\"";
                 alpha = label.Alpha;
+            }
+
+            var scrolled = gui as GuiScrollableLabel;
+            if (scrolled != null && !string.IsNullOrEmpty(scrolled.Text))
+            {
+                detail = " \"" + scrolled.Text.Replace("\n", "\\n") + "\"";
             }
 
             var sprite = gui as GuiSprite;
@@ -210,7 +220,7 @@ namespace Host
                 yield break;
             }
 
-            var gui = transform.GetComponent(typeof(GuiObject)) as GuiObject;
+            var gui = transform.gameObject.GetComponent(typeof(GuiObject)) as GuiObject;
             if (gui != null)
             {
                 if (!gui.Visible)
@@ -231,16 +241,28 @@ namespace Host
             }
         }
 
-        private static bool IsSprite(GuiObject gui, string name)
+        private static bool Shows(GuiObject gui, string name)
         {
             var sprite = gui as GuiSprite;
             if (sprite == null)
             {
-                return false;
+                var label = gui as GuiLabel;
+                return label != null && label.Text == name;
             }
 
-            var current = sprite.Sprite.SpriteName;
+            var current = sprite.Sprite.SpriteName ?? string.Empty;
             return current == name || current == name + "Hit" || current.StartsWith(name + "_");
+        }
+
+        private static Vector2 Centre(Rect rect)
+        {
+            return new Vector2(rect.x + rect.width / 2, rect.y + rect.height / 2);
+        }
+
+        // To whole pixels, as dump prints them.
+        private static Vector2 Round(Vector2 point)
+        {
+            return new Vector2(Mathf.Round(point.x), Mathf.Round(point.y));
         }
 
         private static float Flip(float y)

@@ -20,6 +20,13 @@ namespace Host
         {
             { "SceneLanguage", () => Root<SceneLanguage>("SceneLanguage") },
             { "SceneMenu", BuildMenu },
+            { "SceneGameplay", () => Root<SceneGameplay>("SceneGameplay").scenarioIndex = Resources.Load<ScenarioIndex>("Index/Scenarios") },
+            { "MinigameGeo", GeoScene.Build },
+            { "MinigameWordsoup", WordsoupScene.Build },
+            { "MinigameHangingMan", HangmanScene.Build },
+            { "MinigameLabyrinth", LabyrinthScene.Build },
+            { "MinigameBoxes", BoxesScene.Build },
+            { "SceneResults", () => Root<SceneResults>("SceneResults") },
         };
 
         /// <summary>The scene last loaded (or asked for, when the table has no builder for it).</summary>
@@ -35,7 +42,7 @@ namespace Host
             Engine.ResourcesPath = FindResources();
             Engine.PrefsPath = prefsPath;
             Engine.SceneBuilder = Build;
-            Application.LoadLevel(scene);
+            Build(scene);
             Engine.Step();
         }
 

@@ -59,7 +59,7 @@ namespace UnityEngine
         internal static void Load(string path)
         {
             values.Clear();
-            if (path == null || !File.Exists(path))
+            if (path == null || !File.Exists(path) || new FileInfo(path).Length == 0)
             {
                 return;
             }

@@ -1,19 +1,21 @@
 // Stand-in for the Unity engine (UnityEngine): Resources.Load from the folder that the start names
-// (Engine.ResourcesPath). A TextAsset is a text file, a Texture2D a PNG (only its size is read),
-// a ScriptableObject a JSON file of its public fields; there are no prefabs (GameObject = null).
+// (Engine.ResourcesPath). A TextAsset is a text file, a Texture2D a PNG (only its size is read), an AudioClip a WAV (its length),
+// a ScriptableObject a JSON file of its public fields (a Texture2D there is the Resources path of
+// its image); there are no prefabs (GameObject = null).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
     public static class Resources
     {
         private static readonly string[] TextExtensions = { ".txt", ".xml", ".json", ".bytes", ".mo" };
-        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
+        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true, Converters = { new TexturePath() } };
         private static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
 
         public static T Load<T>(string path) where T : Object
@@ -47,6 +49,13 @@ namespace UnityEngine
             {
                 string file = Find(path, ".png");
                 return file == null ? null : Texture2D.FromPng(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+            }
+            if (type == typeof(AudioClip))
+            {
+                // A WAV file: only its length is read (bytes of sound over bytes per second).
+                string file = Find(path, ".wav");
+                byte[] wav = file == null ? null : File.ReadAllBytes(file);
+                return wav == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(file), length = (wav.Length - 44) / (float)BitConverter.ToInt32(wav, 28) };
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
@@ -93,6 +102,19 @@ namespace UnityEngine
                 }
             }
             return asset;
+        }
+
+        private sealed class TexturePath : JsonConverter<Texture2D>
+        {
+            public override Texture2D Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+            {
+                return Load<Texture2D>(reader.GetString());
+            }
+
+            public override void Write(Utf8JsonWriter writer, Texture2D value, JsonSerializerOptions options)
+            {
+                throw new NotSupportedException();
+            }
         }
     }
 }

@@ -252,6 +252,7 @@ namespace MinigameLabyrinth
             this.timerLabel.Visible = true;
             this.timerLabel.VerticalAlignment = VerticalAlignment.Middle;
             this.timerLabel.HorizontalAlignment = HorizontalAlignment.Left;
+            this.timerLabel.Z = -21f;
 
             this.timer = 0;
             this.pad = root.CreateSprite(true, this.labyrinthSheet, "pad");
@@ -368,6 +369,7 @@ namespace MinigameLabyrinth
                 if (!Pause.gameObject.activeSelf)
                 {
                     this.stoped = false;
+                    this.paused = false;
                 }
             }
 

@@ -22,6 +22,7 @@ public class AnimatedSprite : MonoBehaviour
     private SpriteSheet spriteSheet;
     private Vector2 size;
     private bool updateSizeWhenFrameChanged = true;
+    private bool visible = true;
 
     public Color Color { get; set; }
 
@@ -75,8 +76,13 @@ public class AnimatedSprite : MonoBehaviour
 
     public bool Visible
     {
-        get { return meshRenderer.enabled; }
-        set { meshRenderer.enabled = value; UpdateCollider(); }
+        get { return visible; }
+        set
+        {
+            visible = value;
+            meshRenderer.enabled = value;
+            UpdateCollider();
+        }
     }
 
     public float Width
@@ -195,7 +201,7 @@ public class AnimatedSprite : MonoBehaviour
     // The collider covers the scaled quad while the sprite is interactive and visible.
     private void UpdateCollider()
     {
-        bool needed = interactive && meshRenderer != null && meshRenderer.enabled;
+        bool needed = interactive && visible;
         if (needed && boxCollider == null)
         {
             boxCollider = gameObject.AddComponent<BoxCollider>();

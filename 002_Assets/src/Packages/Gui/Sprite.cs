@@ -97,9 +97,8 @@ public class Sprite : MonoBehaviour
     {
         Sprite sprite = Create(interactive);
         sprite.SetTexture(texture);
-        sprite.width = texture.width;
-        sprite.height = texture.height;
-        sprite.UpdateCollider();
+        sprite.Width = sprite.OriginalSize.x;
+        sprite.Height = sprite.OriginalSize.y;
         return sprite;
     }
 

@@ -2,7 +2,7 @@
 // and a metrics text of the same name (read as a TextAsset) in the text form of the BMFont
 // format, one record a line, as "key=value" fields:
 //
-//     info face="Ubuntu" size=32
+//     info face="DejaVuSans" size=32
 //     common lineHeight=37 base=30 scaleW=1024 scaleH=1024 pages=1
 //     char id=65 x=0 y=0 width=22 height=37 xadvance=22
 //

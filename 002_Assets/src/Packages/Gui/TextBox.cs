@@ -16,8 +16,9 @@ public class TextBox : MonoBehaviour
     private static readonly Regex Tag = new Regex("<color=([^>]*)>|</color>");
 
     private readonly List<Line> lines = new List<Line>();
-    private List<Color> openColors = new List<Color>();
+    private List<Color> endColors = new List<Color>();
     private List<Color> startColors = new List<Color>();
+    private bool colorsReset;
     private BoxCollider boxCollider;
     private int characterCount;
     private Color color = Color.white;
@@ -85,7 +86,8 @@ public class TextBox : MonoBehaviour
         set
         {
             text = value ?? string.Empty;
-            startColors = openColors;
+            startColors = colorsReset ? new List<Color>() : endColors;
+            colorsReset = false;
             Layout();
             visibleCount = characterCount;
         }
@@ -178,7 +180,7 @@ public class TextBox : MonoBehaviour
     /// </summary>
     public void ResetColor()
     {
-        openColors = new List<Color>();
+        colorsReset = true;
     }
 
     public void Show()
@@ -256,7 +258,7 @@ public class TextBox : MonoBehaviour
             characterCount += line.Text.Length;
         }
 
-        openColors = colors;
+        endColors = colors;
         visibleCount = Mathf.Min(visibleCount, characterCount);
 
         if (boxCollider != null)

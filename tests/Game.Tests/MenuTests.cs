@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The language screen and the menus, played through the start as a player would.
+    [Collection("Engine")]
+    public class MenuTests : IDisposable
+    {
+        private readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            File.Delete(prefs);
+        }
+
+        // The main menu, once its opening animation is over.
+        private void Menu()
+        {
+            Scenes.Start(prefs, "SceneMenu");
+            Engine.Run(4.5f);
+        }
+
+        private static void Tap(string name, float wait = 1.5f)
+        {
+            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
+            Engine.Run(wait);
+        }
+
+        private static string Shown(params string[] names)
+        {
+            return names.FirstOrDefault(n => Player.Find(n) != null);
+        }
+
+        [Fact]
+        public void TheFirstScreenSetsAndSavesTheLanguageAndOpensTheMenu()
+        {
+            Scenes.Start(prefs);
+            Engine.Run(1.5f);
+            Assert.NotNull(Player.Find("Choose your language"));
+            Assert.All(Global.Languages, l => Assert.NotNull(Player.Find("btnOptLanguage" + l.ToUpperInvariant())));
+
+            Tap("btnOptLanguageES");
+            Assert.Equal("SceneMenu", Scenes.Current);
+            Assert.Equal("es", Global.Instance.Language);
+            Assert.Contains("\"es\"", File.ReadAllText(prefs));
+        }
+
+        [Fact]
+        public void TheMainMenuOpensEachMenuAndBackReturnsAlongTheWay()
+        {
+            Menu();
+            foreach (var (button, menu) in new[] { ("btnStartGame", "ScenarioMenu"), ("Minigames", "MinigamesMenu"), ("iconSettings", "SettingsMenu"), ("iconInfo", "CreditsMenu") })
+            {
+                Tap(button);
+                Assert.Equal(menu, Shown("MainMenu", menu));
+                Tap("btnBack");
+                Assert.Equal("MainMenu", Shown("MainMenu", menu));
+            }
+
+            Tap("iconSettings");
+            Tap("iconInfo");
+            Tap("btnBack");
+            Assert.NotNull(Player.Find("SettingsMenu"));
+        }
+
+        [Fact]
+        public void SettingsChangeTheLanguageAndVolumeAndTheNextRunKeepsThem()
+        {
+            Menu();
+            Tap("iconSettings");
+            Tap("btnOptLanguagePT", 0);
+            var bar = Player.ScreenRect(Player.Find("GuiSlider"));
+            var handle = Player.ScreenRect(Player.Find("Handle"));
+            Player.Drag(handle.x + handle.width / 2, bar.y + bar.height / 2, bar.x + bar.width / 2, bar.y + bar.height / 2);
+            Assert.Equal(0.5f, Global.Instance.SoundVolume, 1);
+            Tap("SoundMute", 0);
+            Assert.Equal(0f, Global.Instance.SoundVolume);
+            Tap("SoundMax", 0);
+            Assert.Equal(1f, Global.Instance.SoundVolume);
+            Player.Drag(bar.xMax, bar.y + bar.height / 2, bar.x + bar.width / 4, bar.y + bar.height / 2);
+            var volume = Global.Instance.SoundVolume;
+
+            Tap("btnBack");
+            Tap("btnStartGame");
+            Assert.NotNull(Player.Find("Novo"));
+
+            Menu();
+            Assert.Equal("pt", Global.Instance.Language);
+            Assert.Equal(volume, Global.Instance.SoundVolume);
+        }
+
+        [Fact]
+        public void DeleteAllClearsTheSavedDataOnlyWhenConfirmed()
+        {
+            Menu();
+            PlayerPrefs.SetString("Fair", "saved");
+            Tap("iconSettings");
+            Tap("btnDeleteAll", 0.5f);
+            Tap("NO", 0.5f);
+            Assert.True(PlayerPrefs.HasKey("Fair"));
+
+            Tap("btnDeleteAll", 0.5f);
+            Assert.NotNull(Player.Find("Delete all saved game data?"));
+            Tap("YES", 0.5f);
+            Assert.False(PlayerPrefs.HasKey("Fair"));
+            Assert.Null(Player.Find("MessageBox"));
+        }
+
+        [Fact]
+        public void CreditsChangeLogosByThemselvesAndOnNextAndPrevious()
+        {
+            string[] logos = { "ISEP_1", "vcampus_2", "gabrovo_3", "kaunas_4", "inveslan_5", "HRDC_6", "Pelotas_7", "UFRGS_8" };
+            Menu();
+            Tap("iconInfo", 0.5f);
+            Assert.Equal("ISEP_1", Shown(logos));
+            Engine.Run(2.5f);
+            Assert.Equal("vcampus_2", Shown(logos));
+
+            Tap("btnNext", 0);
+            Assert.Equal("gabrovo_3", Shown(logos));
+            Tap("btnPrevious", 0);
+            Tap("btnPrevious", 5);
+            Assert.Equal("ISEP_1", Shown(logos));
+        }
+
+        [Fact]
+        public void AScenarioFrameShowsItsProgressTellsItsDescriptionAndStartsIt()
+        {
+            Menu();
+            Tap("btnStartGame");
+            Assert.NotNull(Player.Find("New"));
+            PlayerPrefs.SetString("Fair", new SaveGame.SaveEntry { Name = "Progress", Value1 = "0.25" }.ToString());
+            Tap("btnBack");
+            Tap("btnStartGame");
+            Assert.NotNull(Player.Find("25%"));
+
+            Tap("ScenarioFrame0/GuiButton", 0.5f);
+            var text = Player.Find("DialogueLabel") as GuiLabel;
+            Assert.StartsWith("Represent NORVATIX", text.Text);
+            for (var i = 0; i < 10 && Player.Find("DialogueLabel") != null; i++)
+            {
+                Tap("SpeechClick", 0.1f);
+            }
+            Assert.Null(Player.Find("DialogueLabel"));
+
+            Player.Drag(700, 400, 300, 400);
+            Tap("ScenarioFrame0/Frame", 2);
+            Assert.Equal("SceneGameplay", Scenes.Current);
+            Assert.NotNull(Global.Instance.GameState);
+        }
+
+        [Fact]
+        public void DraggingTheMinigameCarouselMovesAndSnapsAndATapStartsTheMinigame()
+        {
+            Menu();
+            Tap("Minigames");
+            Player.Drag(700, 400, 400, 400);
+            Engine.Run(3);
+            var frame = Player.ScreenRect(Player.Find("ScenarioFrame1/Frame"));
+            Assert.Equal(Screen.width / 2, frame.x + frame.width / 2, 0);
+
+            Player.Tap(Screen.width / 2, Screen.height / 2);
+            Engine.Run(2);
+            Assert.Equal("MinigameWordsoup", Scenes.Current);
+        }
+
+        [Fact]
+        public void ShareButtonsOpenTheirUrlAndEscapeQuits()
+        {
+            Menu();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Tap("btnLinkedin", 0);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("OpenURL: https://www.linkedin.com/shareArticle", output.ToString());
+
+            Player.Key(KeyCode.Escape);
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+}
