@@ -25,6 +25,11 @@ namespace UnityEngine
             {
                 CopyFields(pair.Key, pair.Value, copies);
             }
+            // A body's motion is not part of what Unity copies: clones start still.
+            foreach (Rigidbody2D body in copies.Values.OfType<Rigidbody2D>())
+            {
+                body.velocity = Vector2.zero;
+            }
             foreach (MonoBehaviour behaviour in copies.Values.OfType<MonoBehaviour>().ToList())
             {
                 behaviour.Awaken();
