@@ -252,7 +252,6 @@ namespace MinigameLabyrinth
             this.timerLabel.Visible = true;
             this.timerLabel.VerticalAlignment = VerticalAlignment.Middle;
             this.timerLabel.HorizontalAlignment = HorizontalAlignment.Left;
-            this.timerLabel.Z = -21f;
 
             this.timer = 0;
             this.pad = root.CreateSprite(true, this.labyrinthSheet, "pad");
