@@ -30,7 +30,6 @@ public class GameState : MonoBehaviour
         var scenario = Static.ScenarioData;
         Dynamic = new DynamicState(scenario);
         Dynamic.VirtualMachine.SetStringTable(Static.StringTable);
-        Dynamic.CurrentRoom = scenario.StartingRoom;
         Dynamic.IsStartingNewGame = true;
 
         if (Global.EnableSaves) {
