@@ -30,7 +30,7 @@ namespace Host
         public static bool Tap(string name)
         {
             var target = Find(name);
-            var entity = target == null ? RoomView.Find(name) : null;
+            var entity = target == null ? RoomView.Find(name) ?? WorldView.Find(name) : null;
             if (target == null && entity == null)
             {
                 return false;
@@ -150,7 +150,7 @@ namespace Host
                     "{0} {1},{2} {3}x{4}{5}\n", item.Item1.name, Mathf.RoundToInt(rect.x), Mathf.RoundToInt(rect.y), Mathf.RoundToInt(rect.width), Mathf.RoundToInt(rect.height), Describe(item.Item1));
             }
 
-            return (text + RoomView.Dump()).TrimEnd();
+            return (text + WorldView.Dump() + RoomView.Dump()).TrimEnd();
         }
 
         /// <summary>
