@@ -5,9 +5,6 @@ using UnityEngine;
 public class TextEntity : AreaRoomEntity
 {
 	private TextBox textBox;
-	private float finalX;
-	private float finalY;
-	private bool visible;
 
 	public override bool Draggable { get; set; }
 
@@ -45,12 +42,11 @@ public class TextEntity : AreaRoomEntity
 	{
 		get
 		{
-			return visible;
+			return textBox.Visible;
 		}
 		set
 		{
-			visible = value;
-			textBox.gameObject.SetActive(value);
+			textBox.Visible = value;
 		}
 	}
 
@@ -75,12 +71,11 @@ public class TextEntity : AreaRoomEntity
 	{
 		get
 		{
-			return finalX;
+			return textBox.X;
 		}
 		set
 		{
-			finalX = value;
-			UpdatePosition();
+			textBox.X = value;
 		}
 	}
 
@@ -88,12 +83,11 @@ public class TextEntity : AreaRoomEntity
 	{
 		get
 		{
-			return finalY;
+			return textBox.Y;
 		}
 		set
 		{
-			finalY = value;
-			UpdatePosition();
+			textBox.Y = value;
 		}
 	}
 
@@ -154,11 +148,5 @@ public class TextEntity : AreaRoomEntity
 		textBox.HorizontalAlignment = (HorizontalAlignment)(int)data.HorizontalAlignment;
 		textBox.VerticalAlignment = (VerticalAlignment)(int)data.VerticalAlignment;
 		Text = data.Localizable ? Room.GameManager.State.Static.GetString(data.Text) : data.Text;
-	}
-
-	// Room units are y down, the scene's y up.
-	private void UpdatePosition()
-	{
-		textBox.transform.localPosition = new Vector3(finalX, -finalY, 0);
 	}
 }

@@ -1,18 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A quad showing one image of a sprite sheet (or a whole texture), tinted by a colour. It hangs
-/// down and right from its position (y down is world -y) and has its own width and height, in
-/// the units of its parent; by default the image's size in the sheet.
+/// A quad showing one image of a sprite sheet (or a whole texture), tinted by a colour: a box
+/// (see MonoBox) sized by default as the image in the sheet.
 /// </summary>
-public class Sprite : MonoBehaviour
+public class Sprite : MonoBox
 {
-    private BoxCollider boxCollider;
     private Color color = Color.white;
-    private float height;
     private SpriteInfo info;
     private Texture2D texture;
-    private float width;
 
     public float Alpha
     {
@@ -20,32 +16,10 @@ public class Sprite : MonoBehaviour
         set { color = new Color(color.r, color.g, color.b, value); }
     }
 
-    public Rect Bounds
-    {
-        get { return new Rect(transform.localPosition.x, -transform.localPosition.y, width, height); }
-        set
-        {
-            transform.localPosition = new Vector3(value.x, -value.y, transform.localPosition.z);
-            width = value.width;
-            height = value.height;
-            UpdateCollider();
-        }
-    }
-
     public Color Color
     {
         get { return color; }
         set { color = value; }
-    }
-
-    public float Height
-    {
-        get { return height; }
-        set
-        {
-            height = value;
-            UpdateCollider();
-        }
     }
 
     /// <summary>
@@ -59,29 +33,9 @@ public class Sprite : MonoBehaviour
     /// <summary>
     /// The image's own size: its rectangle in the sheet, or the texture's size.
     /// </summary>
-    public Vector2 OriginalSize
+    public override Vector2 OriginalSize
     {
         get { return info != null ? info.Size : texture != null ? new Vector2(texture.width, texture.height) : Vector2.zero; }
-    }
-
-    public Transform Parent
-    {
-        set { transform.parent = value; }
-    }
-
-    public float Width
-    {
-        get { return width; }
-        set
-        {
-            width = value;
-            UpdateCollider();
-        }
-    }
-
-    public float Z
-    {
-        set { transform.SetLocalPositionZ(value); }
     }
 
     // Static Methods ------------------------------------------------------
@@ -97,8 +51,7 @@ public class Sprite : MonoBehaviour
     {
         Sprite sprite = Create(interactive);
         sprite.SetTexture(texture);
-        sprite.Width = sprite.OriginalSize.x;
-        sprite.Height = sprite.OriginalSize.y;
+        sprite.Size = sprite.OriginalSize;
         return sprite;
     }
 
@@ -114,9 +67,7 @@ public class Sprite : MonoBehaviour
 
         if (resize)
         {
-            width = spriteInfo.Size.x;
-            height = spriteInfo.Size.y;
-            UpdateCollider();
+            Size = spriteInfo.Size;
         }
     }
 
@@ -136,19 +87,7 @@ public class Sprite : MonoBehaviour
     private static Sprite Create(bool interactive)
     {
         var sprite = new GameObject("Sprite").AddComponent<Sprite>();
-        if (interactive)
-        {
-            sprite.boxCollider = sprite.gameObject.AddComponent<BoxCollider>();
-        }
+        sprite.Interactive = interactive;
         return sprite;
-    }
-
-    private void UpdateCollider()
-    {
-        if (boxCollider != null)
-        {
-            boxCollider.center = new Vector3(width / 2, -height / 2, 0);
-            boxCollider.size = new Vector3(width, height, 0);
-        }
     }
 }

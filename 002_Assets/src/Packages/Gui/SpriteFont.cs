@@ -1,4 +1,4 @@
-// A sprite font is a page image (a PNG under Resources, read as a Texture2D) holding the glyphs
+// A sprite font is a page image (a PNG under Resources, only drawn) holding the glyphs
 // and a metrics text of the same name (read as a TextAsset) in the text form of the BMFont
 // format, one record a line, as "key=value" fields:
 //
@@ -29,8 +29,6 @@ public class SpriteFont
             throw new FileNotFoundException("No font metrics in the resources: " + resourcePath);
         }
 
-        Texture = Resources.Load<Texture2D>(resourcePath);
-
         foreach (string line in metrics.text.SplitNewLines())
         {
             Dictionary<string, string> fields = ParseFields(line);
@@ -49,11 +47,6 @@ public class SpriteFont
     /// The distance between two lines, in pixels of the page.
     /// </summary>
     public float LineHeight { get; private set; }
-
-    /// <summary>
-    /// The page of glyphs.
-    /// </summary>
-    public Texture2D Texture { get; private set; }
 
     /// <summary>
     /// How far the character moves the pen, in pixels of the page. A character the font lacks

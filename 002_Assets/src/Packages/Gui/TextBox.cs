@@ -9,9 +9,10 @@ using UnityEngine;
 /// WordWrap is on, aligned in the box) and reveals it character by character. FontSize is the
 /// height of a line in the box's units. The text may colour parts with &lt;color=...&gt;...&lt;/color&gt;
 /// (#rrggbb, #rrggbbaa or a colour name); a colour still open at the end of a text goes on in
-/// the next text given to the box, until ResetColor.
+/// the next text given to the box, until ResetColor. The box is a MonoBox: its Width and Height
+/// lay the text out again.
 /// </summary>
-public class TextBox : MonoBehaviour
+public class TextBox : MonoBox
 {
     private static readonly Regex Tag = new Regex("<color=([^>]*)>|</color>");
 
@@ -19,18 +20,15 @@ public class TextBox : MonoBehaviour
     private List<Color> endColors = new List<Color>();
     private List<Color> startColors = new List<Color>();
     private bool colorsReset;
-    private BoxCollider boxCollider;
     private int characterCount;
     private Color color = Color.white;
     private SpriteFont font;
     private float fontSize = 16;
-    private float height;
     private HorizontalAlignment horizontalAlignment;
     private float lineSpacing = 1;
     private string text = string.Empty;
     private VerticalAlignment verticalAlignment;
     private int visibleCount;
-    private float width;
     private bool wordWrap;
 
     /// <summary>
@@ -48,12 +46,6 @@ public class TextBox : MonoBehaviour
     {
         get { return fontSize; }
         set { fontSize = value; Layout(); }
-    }
-
-    public float Height
-    {
-        get { return height; }
-        set { height = value; Layout(); }
     }
 
     public HorizontalAlignment HorizontalAlignment
@@ -126,12 +118,6 @@ public class TextBox : MonoBehaviour
         }
     }
 
-    public float Width
-    {
-        get { return width; }
-        set { width = value; Layout(); }
-    }
-
     public bool WordWrap
     {
         get { return wordWrap; }
@@ -149,10 +135,7 @@ public class TextBox : MonoBehaviour
     {
         var textBox = new GameObject("TextBox").AddComponent<TextBox>();
         textBox.font = font;
-        if (interactive)
-        {
-            textBox.boxCollider = textBox.gameObject.AddComponent<BoxCollider>();
-        }
+        textBox.Interactive = interactive;
         return textBox;
     }
 
@@ -208,13 +191,20 @@ public class TextBox : MonoBehaviour
             return pages;
         }
 
-        List<string> wrapped = Wrap(textToWrap, width);
-        int perPage = lineHeight > 0 ? Mathf.Max(1, (int) Mathf.Floor((height + 0.001f) / lineHeight)) : wrapped.Count;
+        List<string> wrapped = Wrap(textToWrap, Width);
+        int perPage = lineHeight > 0 ? Mathf.Max(1, (int) Mathf.Floor((Height + 0.001f) / lineHeight)) : wrapped.Count;
         for (int first = 0; first < wrapped.Count; first += perPage)
         {
             pages.Add(string.Join("\n", wrapped.GetRange(first, Mathf.Min(perPage, wrapped.Count - first)).ToArray()));
         }
         return pages;
+    }
+
+    // Protected Methods ---------------------------------------------------
+
+    protected override void OnSizeChanged()
+    {
+        Layout();
     }
 
     // Private Methods -----------------------------------------------------
@@ -229,9 +219,9 @@ public class TextBox : MonoBehaviour
             return;
         }
 
-        List<string> rawLines = wordWrap ? Wrap(text, width) : new List<string>(text.SplitNewLines());
+        List<string> rawLines = wordWrap ? Wrap(text, Width) : new List<string>(text.SplitNewLines());
         var colors = new List<Color>(startColors);
-        float top = (height - rawLines.Count * LineAdvance) * ((int) verticalAlignment / 2.0f);
+        float top = (Height - rawLines.Count * LineAdvance) * ((int) verticalAlignment / 2.0f);
 
         for (int i = 0; i < rawLines.Count; i++)
         {
@@ -253,19 +243,13 @@ public class TextBox : MonoBehaviour
             AddRun(line, rawLines[i].Substring(at), colors);
 
             float lineWidth = Measure(line.Text);
-            line.Bounds = new Rect((width - lineWidth) * ((int) horizontalAlignment / 2.0f), top + i * LineAdvance, lineWidth, LineAdvance);
+            line.Bounds = new Rect((Width - lineWidth) * ((int) horizontalAlignment / 2.0f), top + i * LineAdvance, lineWidth, LineAdvance);
             lines.Add(line);
             characterCount += line.Text.Length;
         }
 
         endColors = colors;
         visibleCount = Mathf.Min(visibleCount, characterCount);
-
-        if (boxCollider != null)
-        {
-            boxCollider.center = new Vector3(width / 2, -height / 2, 0);
-            boxCollider.size = new Vector3(width, height, 0);
-        }
     }
 
     private void AddRun(Line line, string runText, List<Color> colors)
