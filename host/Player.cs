@@ -169,20 +169,27 @@ namespace Host
         /// <summary>The object's rectangle in screen pixels, y from the top.</summary>
         public static Rect ScreenRect(GuiObject gui)
         {
-            var camera = gui.Gui.GetComponent<Camera>();
-            var world = gui.WorldBounds;
-            var centre = camera.transform.position;
-            float height = camera.orthographicSize * 2;
-            float width = height * camera.aspect;
-            float scale = Screen.height / height;
-            var rect = new Rect(
-                (world.x - centre.x + width / 2) * scale,
-                (centre.y + height / 2 - world.yMax) * scale,
-                world.width * scale,
-                world.height * scale);
+            var rect = OnScreen(gui.Gui.GetComponent<Camera>(), gui.WorldBounds);
 
             // A box given a negative size spans the other way from its position.
             return Rect.MinMaxRect(Mathf.Min(rect.x, rect.xMax), Mathf.Min(rect.y, rect.yMax), Mathf.Max(rect.x, rect.xMax), Mathf.Max(rect.y, rect.yMax));
+        }
+
+        /// <summary>
+        ///     A world rectangle seen by an orthographic camera, in screen pixels, y from the top: the
+        ///     camera's position is the screen's centre, its orthographicSize half the screen's height.
+        /// </summary>
+        internal static Rect OnScreen(Camera camera, Rect world)
+        {
+            var centre = camera.transform.position;
+            float scale = Screen.height / (camera.orthographicSize * 2);
+            return new Rect(Screen.width / 2f + (world.x - centre.x) * scale, Screen.height / 2f - (world.yMax - centre.y) * scale, world.width * scale, world.height * scale);
+        }
+
+        // A text as dump prints it: in quotes, its line breaks as \n.
+        internal static string Quoted(string text)
+        {
+            return "\"" + (text ?? string.Empty).Replace("\n", "\\n") + "\"";
         }
 
         private static string Describe(GuiObject gui)
@@ -192,14 +199,14 @@ namespace Host
             var label = gui as GuiLabel;
             if (label != null)
             {
-                detail = string.IsNullOrEmpty(label.Text) ? string.Empty : " \"" + label.Text.Replace("\n", "\\n") + "\"";
+                detail = string.IsNullOrEmpty(label.Text) ? string.Empty : " " + Quoted(label.Text);
                 alpha = label.Alpha;
             }
 
             var scrolled = gui as GuiScrollableLabel;
             if (scrolled != null && !string.IsNullOrEmpty(scrolled.Text))
             {
-                detail = " \"" + scrolled.Text.Replace("\n", "\\n") + "\"";
+                detail = " " + Quoted(scrolled.Text);
             }
 
             var sprite = gui as GuiSprite;
@@ -254,7 +261,7 @@ namespace Host
             return current == name || current == name + "Hit" || current.StartsWith(name + "_");
         }
 
-        private static Vector2 Centre(Rect rect)
+        public static Vector2 Centre(Rect rect)
         {
             return new Vector2(rect.x + rect.width / 2, rect.y + rect.height / 2);
         }

@@ -63,7 +63,7 @@ namespace Host
             var text = entity as TextEntity;
             if (text != null)
             {
-                return "text \"" + (text.Text ?? string.Empty).Replace("\n", "\\n") + "\"";
+                return "text " + Player.Quoted(text.Text);
             }
 
             var sprite = entity.GetComponent<AnimatedSprite>();

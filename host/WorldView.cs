@@ -32,7 +32,7 @@ namespace Host
                 var rect = ScreenRect(camera, item);
                 var mesh = item.GetComponent<TextMesh>();
                 text.AppendFormat(CultureInfo.InvariantCulture, "  {0} {1:0},{2:0} {3:0}x{4:0}{5}\n", item.name, rect.x, rect.y, rect.width, rect.height,
-                    mesh != null ? " text \"" + (mesh.text ?? string.Empty).Replace("\n", "\\n") + "\"" : string.Empty);
+                    mesh != null ? " text " + Player.Quoted(mesh.text) : string.Empty);
             }
 
             return text.ToString();
@@ -56,10 +56,8 @@ namespace Host
                 size = new Vector2(Mathf.Abs(size.x * t.localScale.x), Mathf.Abs(size.y * t.localScale.y));
             }
 
-            // Orthographic: the camera's position is the screen's centre, orthographicSize half its height.
-            float scale = Screen.height / (camera.orthographicSize * 2);
-            var centre = item.transform.position - camera.transform.position;
-            return new Rect(Screen.width / 2f + (centre.x - size.x / 2) * scale, Screen.height / 2f - (centre.y + size.y / 2) * scale, size.x * scale, size.y * scale);
+            var centre = item.transform.position;
+            return Player.OnScreen(camera, new Rect(centre.x - size.x / 2, centre.y - size.y / 2, size.x, size.y));
         }
 
         // The live, active objects that have a 2D collider or a text mesh, when a main camera sees them.

@@ -153,6 +153,15 @@ namespace UnityEngine
             }
         }
 
+        // The components of type T on the live, active objects, in the order the objects were made.
+        internal static List<T> Live<T>() where T : Component
+        {
+            return Objects.Where(o => !o.destroyed && o.activeInHierarchy)
+                .SelectMany(o => o.components.OfType<T>())
+                .Where(c => !c.destroyed)
+                .ToList();
+        }
+
         internal static void Register(GameObject gameObject)
         {
             Objects.Add(gameObject);
@@ -325,14 +334,20 @@ namespace UnityEngine
             }
         }
 
-        // Stops the coroutines of the given objects; who waits for them goes on at its next turn.
-        private static void StopCoroutines(HashSet<GameObject> owners)
+        // Stops the coroutines of the owners given; who waits for them goes on at its next turn.
+        private static void StopCoroutines(Func<MonoBehaviour, bool> owned)
         {
-            foreach (Coroutine routine in coroutines.Where(c => owners.Contains(c.owner.gameObject)).ToList())
+            foreach (Coroutine routine in coroutines.Where(c => owned(c.owner)).ToList())
             {
                 routine.finished = true;
                 coroutines.Remove(routine);
             }
+        }
+
+        private static void StopCoroutines(List<GameObject> tree)
+        {
+            var owners = new HashSet<GameObject>(tree);
+            StopCoroutines(b => owners.Contains(b.gameObject));
         }
 
         // ---- activation ----
@@ -368,7 +383,7 @@ namespace UnityEngine
                     {
                         behaviour.Awaken();
                     }
-                    else if (behaviour.enabled && !behaviour.destroyed && gameObject.activeInHierarchy)
+                    else if (!behaviour.destroyed && gameObject.activeInHierarchy)
                     {
                         Send(behaviour, "OnEnable");
                     }
@@ -378,7 +393,7 @@ namespace UnityEngine
 
         internal static void Disabled(Transform root)
         {
-            StopCoroutines(new HashSet<GameObject>(Subtree(root, false)));
+            StopCoroutines(Subtree(root, false));
         }
 
         // ---- destruction ----
@@ -405,7 +420,7 @@ namespace UnityEngine
                     if (component is MonoBehaviour behaviour && behaviour.awake && !behaviour.destroyed)
                     {
                         Send(behaviour, "OnDestroy");
-                        StopCoroutines(behaviour);
+                        StopCoroutines(b => b == behaviour);
                         behaviours.Remove(behaviour);
                     }
                     component.destroyed = true;
@@ -419,15 +434,6 @@ namespace UnityEngine
             destroyQueue.Clear();
         }
 
-        private static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine routine in coroutines.Where(c => c.owner == owner).ToList())
-            {
-                routine.finished = true;
-                coroutines.Remove(routine);
-            }
-        }
-
         // Destroys the object and its children at once: OnDestroy, then fake-null.
         private static void DestroyNow(GameObject gameObject)
         {
@@ -436,7 +442,7 @@ namespace UnityEngine
                 return;
             }
             List<GameObject> tree = Subtree(gameObject.transform, false);
-            StopCoroutines(new HashSet<GameObject>(tree));
+            StopCoroutines(tree);
             foreach (GameObject member in tree)
             {
                 foreach (MonoBehaviour behaviour in member.components.OfType<MonoBehaviour>().ToList())

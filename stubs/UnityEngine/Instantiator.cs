@@ -21,6 +21,7 @@ namespace UnityEngine
             copy.name = source.name + "(Clone)";
             copy.transform.localPosition = position ?? source.transform.position;
             copy.transform.localRotation = rotation ?? source.transform.rotation;
+            copy.transform.localScale = source.transform.localScale;
             foreach (KeyValuePair<Object, Object> pair in copies.Where(p => p.Key is Component && !(p.Key is Transform)))
             {
                 CopyFields(pair.Key, pair.Value, copies);
@@ -43,7 +44,6 @@ namespace UnityEngine
             copy.SetActive(source.activeSelf);
             copies[source] = copy;
             copies[source.transform] = copy.transform;
-            copy.transform.localScale = source.transform.localScale;
             foreach (Component component in source.components.Where(c => !(c is Transform) && !c.destroyed))
             {
                 var componentCopy = (Component)Activator.CreateInstance(component.GetType(), true);
@@ -65,7 +65,7 @@ namespace UnityEngine
             return copy;
         }
 
-        // The fields the component's own classes declare (and Behaviour.enabled), not the engine's bookkeeping.
+        // The fields the component's own classes declare, not the engine's bookkeeping.
         private static void CopyFields(Object source, Object copy, Dictionary<Object, Object> copies)
         {
             for (Type type = source.GetType(); type != typeof(Component); type = type.BaseType)

@@ -45,18 +45,7 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            foreach (GameObject gameObject in Engine.Objects)
-            {
-                if (!gameObject.destroyed && gameObject.activeInHierarchy)
-                {
-                    Component found = gameObject.GetComponent(type);
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return null;
+            return Engine.Live<Component>().FirstOrDefault(type.IsInstanceOfType);
         }
 
         public static Object Instantiate(Object original)
@@ -102,11 +91,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return base.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
         }
     }
 
@@ -305,36 +289,14 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-        private bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value)
-                {
-                    return;
-                }
-                isEnabled = value;
-                if (value && this is MonoBehaviour behaviour && gameObject.activeInHierarchy)
-                {
-                    Engine.Send(behaviour, "OnEnable");
-                }
-            }
-        }
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awake;
         internal bool started;
 
         internal bool Live
         {
-            get { return !destroyed && enabled && gameObject.activeInHierarchy; }
+            get { return !destroyed && gameObject.activeInHierarchy; }
         }
 
         internal void Awaken()
@@ -343,7 +305,7 @@ namespace UnityEngine
             {
                 awake = true;
                 Engine.Send(this, "Awake");
-                if (!destroyed && enabled)
+                if (!destroyed)
                 {
                     Engine.Send(this, "OnEnable");
                 }

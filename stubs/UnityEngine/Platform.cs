@@ -64,11 +64,6 @@ namespace UnityEngine
             return button == 0 && down;
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && held;
-        }
-
         public static bool GetMouseButtonUp(int button)
         {
             return button == 0 && up;
@@ -136,11 +131,15 @@ namespace UnityEngine
             this.text = text;
         }
 
-        public string text { get; set; }
+        public string text { get; internal set; }
 
         public bool done { get; internal set; }
 
-        public bool wasCanceled { get; internal set; }
+        // The player can't cancel it here: the start only types and closes it.
+        public bool wasCanceled
+        {
+            get { return false; }
+        }
 
         // The start fills the text of the open keyboard when the player types.
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)

@@ -177,7 +177,7 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    public sealed class AudioSource : Behaviour
+    public sealed class AudioSource : Component
     {
         public AudioClip clip { get; set; }
 
@@ -211,7 +211,7 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    public sealed class Animation : Behaviour
+    public sealed class Animation : Component
     {
         public AnimationClip clip { get; set; }
 

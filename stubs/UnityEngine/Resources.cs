@@ -65,7 +65,7 @@ namespace UnityEngine
             return null;
         }
 
-        // The file named by the path without extension: the preferred extensions first, then any.
+        // The file named by the path without extension, with the first of the extensions that is there.
         private static string Find(string path, params string[] extensions)
         {
             if (Engine.ResourcesPath == null)
@@ -73,17 +73,7 @@ namespace UnityEngine
                 return null;
             }
             string basePath = Path.Combine(Engine.ResourcesPath, path.Replace('\\', '/'));
-            foreach (string extension in extensions)
-            {
-                if (File.Exists(basePath + extension))
-                {
-                    return basePath + extension;
-                }
-            }
-            string folder = Path.GetDirectoryName(basePath);
-            return Directory.Exists(folder)
-                ? Directory.GetFiles(folder, Path.GetFileName(basePath) + ".*").OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault()
-                : null;
+            return extensions.Select(extension => basePath + extension).FirstOrDefault(File.Exists);
         }
 
         private static Object ReadScriptableObject(string json, Type type, string name)

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using MinigameBoxes;
@@ -11,16 +9,9 @@ namespace Game.Tests
     // The Boxes minigame played through the start: the box is dragged with the pointer (it trails
     // it, so a delivery takes a few drags) or, to go faster, put on the stand or on a person.
     [Collection("Engine")]
-    public class BoxesTests : IDisposable
+    public class BoxesTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
         private Main game;
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
 
         private Transform Box
         {
@@ -30,15 +21,17 @@ namespace Game.Tests
         // From the menu, or (scenario) from the Fair scenario started, as its script would.
         private void Start(bool scenario = false)
         {
-            Scenes.Start(prefs, scenario ? "SceneMenu" : BoxesScene.Name);
             if (scenario)
             {
-                Global.Instance.StartGame("Fair");
-                Engine.Run(3);
+                StartFair(3);
                 Minigames.StartMinigame("Boxes");
             }
+            else
+            {
+                Scenes.Start(prefs, BoxesScene.Name);
+            }
             Engine.Run(3);
-            game = (Main)UnityEngine.Object.FindObjectOfType(typeof(Main));
+            game = Find<Main>();
         }
 
         // A world point as a screen pixel, y from the top.
@@ -53,11 +46,6 @@ namespace Game.Tests
         {
             Box.position = place;
             Engine.Step();
-        }
-
-        private static void Shows(string text)
-        {
-            Assert.True(Player.Find(text) != null, text + " is not on screen:\n" + Player.Dump());
         }
 
         private static void Near(Vector3 expected, Vector3 actual)
@@ -118,7 +106,7 @@ namespace Game.Tests
             Put(BoxesScene.Stand);
             Assert.Equal("PlayObject", game.playerObject.name);
             Assert.Equal(BoxesScene.Entrance, Box.position);
-            var fx = (ScoreFX)UnityEngine.Object.FindObjectOfType(typeof(ScoreFX));
+            var fx = Find<ScoreFX>();
             var text = fx.GetComponent<TextMesh>();
             Engine.Run(0.5f);
             Assert.Equal("100", text.text);
@@ -148,7 +136,7 @@ namespace Game.Tests
 
             var person = game.People[1].transform.position;
             Put(person);
-            var fx = (ScoreFX)UnityEngine.Object.FindObjectOfType(typeof(ScoreFX));
+            var fx = Find<ScoreFX>();
             Assert.Equal("-50", fx.text);
             Assert.Equal(Color.red, fx.GetComponent<TextMesh>().color);
             Put(BoxesScene.Entrance);
@@ -192,20 +180,13 @@ namespace Game.Tests
             while (Player.Tap("SpeechClick"))
             {
             }
-            Assert.True(Player.Tap("iconInfo"));
-            Shows("helpimage1");
-            Player.Tap(512, 300);
-            Shows("helpimage2");
-            Player.Tap(512, 300);
-            Assert.Null(Player.Find("InstructionBox"));
-            Assert.True(Player.Tap("btnPause"));
-            Engine.Run(2);
-            Assert.True(Player.Tap("btnResume"));
-            Engine.Run(2);
+            Tap("iconInfo");
+            TurnHelpPages(2);
+            Tap("btnPause", 2);
+            Tap("btnResume", 2);
             Assert.Null(Player.Find("btnResume"));
 
-            Assert.True(Player.Tap("btn_Exit"));
-            Engine.Run(2);
+            Tap("btn_Exit", 2);
             Assert.Equal("SceneMenu", Scenes.Current);
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using EasyScript;
 using Obrerix.Model;
@@ -52,29 +51,6 @@ namespace Game.Tests
             File.WriteAllBytes(path, content);
         }
 
-        // A gettext .mo holding the header entry and one translation.
-        private static byte[] Mo(string original, string translation)
-        {
-            var texts = new[] { "", original, "", translation }.Select(Encoding.UTF8.GetBytes).ToArray();
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            foreach (var value in new[] { 0x950412de, 0u, 2u, 28u, 44u, 0u, 60u })
-                writer.Write(value);
-            var offset = 60;
-            foreach (var text in texts)
-            {
-                writer.Write(text.Length);
-                writer.Write(offset);
-                offset += text.Length + 1;
-            }
-            foreach (var text in texts)
-            {
-                writer.Write(text);
-                writer.Write((byte)0);
-            }
-            return stream.ToArray();
-        }
-
         [Fact]
         public void LoadsTheScenarioAndRoomWithTheirScripts()
         {
@@ -83,7 +59,7 @@ namespace Game.Tests
             Write("scripts/common.es.txt", "y = 41;");
             Write("scripts/hall/door.txt", "#include \"common.es\"\nanswer = y + 1;\ngreeting = @\"Hello\";");
             Write("scripts/hall/cat.txt", "broken = ;");
-            Write("strings/pt.mo", Mo("Hello", "Olá"));
+            Write("strings/pt.mo", ModelTests.BuildMo("", "", "Hello", "Olá"));
 
             var scenario = EngineLoader.LoadScenario("t");
             var room = EngineLoader.LoadRoom(scenario, "hall");

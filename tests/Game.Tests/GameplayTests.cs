@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -9,19 +8,11 @@ namespace Game.Tests
 {
     // The shipped scenario (Resources/Scenarios/Fair), played from the menu as a player would.
     [Collection("Engine")]
-    public class GameplayTests : IDisposable
+    public class GameplayTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
-
         private static GameManager Game
         {
-            get { return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager)); }
+            get { return Find<GameManager>(); }
         }
 
         // From the language screen through the menu into the scenario, continuing the save if given.
@@ -34,7 +25,7 @@ namespace Game.Tests
             {
                 PlayerPrefs.SetString("Fair", string.Join(SaveGame.SaveEntry.LineSeparator, save));
             }
-            Tap("btnStartGame");
+            Tap("btnStartGame", 1.5f);
             Tap("ScenarioFrame0/Frame", wait);
         }
 
@@ -49,16 +40,10 @@ namespace Game.Tests
             return new[] { Entry("Room", room), Entry("Var", "greeted", "True", "bool"), Entry("Item", "badge") }.Concat(more).ToArray();
         }
 
-        private static void Tap(string name, float wait = 1.5f)
-        {
-            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
-            Engine.Run(wait);
-        }
-
         private static void Press(string entity, bool held)
         {
-            var rect = RoomView.Find(entity).Value;
-            Engine.SetMouse(rect.x + rect.width / 2, Screen.height - rect.y - rect.height / 2, held);
+            var centre = Player.Centre(RoomView.Find(entity).Value);
+            Engine.SetMouse(centre.x, Screen.height - centre.y, held);
             Engine.Step();
         }
 
@@ -78,8 +63,8 @@ namespace Game.Tests
 
         private static void Drag(string entity, float x, float y)
         {
-            var rect = RoomView.Find(entity).Value;
-            Player.Drag(rect.x + rect.width / 2, rect.y + rect.height / 2, x, y);
+            var centre = Player.Centre(RoomView.Find(entity).Value);
+            Player.Drag(centre.x, centre.y, x, y);
         }
 
         // Runs the game until the object of that name or text shows, for at most five seconds.
@@ -89,7 +74,7 @@ namespace Game.Tests
             {
                 Engine.Step();
             }
-            Assert.True(Player.Find(name) != null, Player.Dump());
+            Shows(name);
         }
 
         private static string Room
@@ -202,12 +187,12 @@ namespace Game.Tests
             Assert.Equal(1d, Var("answer"));
             Finish();
 
-            Tap("menuInventory");
-            Tap("Business card (Item 1)");
+            Tap("menuInventory", 1.5f);
+            Tap("Business card (Item 1)", 1.5f);
             Assert.Contains("Business card</color>\n\nMr. Lee, Hanseo Logistics. He is waiting", Text("InfoContainer/ItemContainer"));
-            Tap("btnBackInventoryDetail");
+            Tap("btnBackInventoryDetail", 1.5f);
             Assert.NotNull(Player.Find("Visitor badge (Item 0)"));
-            Tap("ExitButton");
+            Tap("ExitButton", 1.5f);
             Assert.Null(Player.Find("topInventory"));
         }
 
@@ -219,7 +204,7 @@ namespace Game.Tests
             Drag("brochures", 947, 575);
             Until("Journal updated");
             Finish();
-            Tap("menuJournal");
+            Tap("menuJournal", 1.5f);
             Assert.Contains("(1) - <color=#338700>Greet the receptionist at the entrance.</color>", Text("LogLabel"));
             Assert.Contains("(2) - <color=blue>The brochures are on the table.", Text("LogLabel"));
         }
@@ -247,7 +232,7 @@ namespace Game.Tests
             Finish();
             Assert.Equal("hall", Game.Room.Data.Id);
             Assert.Equal(1d, Var("hallVisits"));
-            Tap("guestbook");
+            Tap("guestbook", 1.5f);
             Assert.StartsWith("Assine o livro de visitas", Text("Keyboard/GuiLabel"));
             Player.Type("Alice");
             Finish();
@@ -260,7 +245,7 @@ namespace Game.Tests
             Play();
             Finish();
             Assert.Equal(0.1f, Player.ScreenRect(Player.Find("menuBarMiddleOn")).width / Player.ScreenRect(Player.Find("menuBarMiddleOff")).width, 2);
-            Tap("iconInfo");
+            Tap("iconInfo", 1.5f);
             for (var i = 1; i <= 5; i++)
             {
                 Tap("helpimage" + i, 0.5f);
@@ -282,14 +267,14 @@ namespace Game.Tests
         {
             Play();
             Finish();
-            Tap("host");
+            Tap("host", 1.5f);
             Finish("How do you answer?");
-            Tap("Good morning! I am here for NORVATIX, we have a stand today.");
+            Tap("Good morning! I am here for NORVATIX, we have a stand today.", 1.5f);
             Finish();
             Tap("btnPause", 2);
             Tap("btnExitMainMenu", 7);
 
-            Tap("btnStartGame");
+            Tap("btnStartGame", 1.5f);
             Assert.NotNull(Player.Find("25%"));
             Tap("ScenarioFrame0/Frame", 3);
             Assert.Null(Player.Find("DialogueLabel"));

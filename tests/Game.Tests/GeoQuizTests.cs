@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Host;
 using MinigameGeo;
 using UnityEngine;
@@ -10,21 +9,14 @@ namespace Game.Tests
     // The Geo quiz played through the start: the globe fills the screen's middle, facing
     // latitude 0, longitude 0; its questions are Lisbon, Petra and Sydney.
     [Collection("Engine")]
-    public class GeoQuizTests : IDisposable
+    public class GeoQuizTests : Played
     {
         private const float X = 512, Y = 384;
         private static readonly GeoCoordinate Petra = new GeoCoordinate(30.33f, 35.44f);
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), "geo-" + Path.GetRandomFileName());
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
 
         private static SceneMinigameGeo Game
         {
-            get { return (SceneMinigameGeo) UnityEngine.Object.FindObjectOfType(typeof(SceneMinigameGeo)); }
+            get { return Find<SceneMinigameGeo>(); }
         }
 
         // The minigame with its help pages turned over, showing its title.
@@ -32,20 +24,7 @@ namespace Game.Tests
         {
             Scenes.Start(prefs, "MinigameGeo");
             Engine.Run(1);
-            TurnHelpPages();
-        }
-
-        private static void TurnHelpPages()
-        {
-            for (var page = 0; page < 3; page++)
-            {
-                Player.Tap(X, Y);
-            }
-        }
-
-        private static void Tap(string name)
-        {
-            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
+            TurnHelpPages(3);
         }
 
         // Drags the globe in one stroke so that the given place comes to the middle of the screen.
@@ -131,8 +110,7 @@ namespace Game.Tests
             Open();
             Player.Tap(X, Y);
             Tap("iconInfo");
-            Assert.NotNull(Player.Find("helpimage1"));
-            TurnHelpPages();
+            TurnHelpPages(3);
             Tap("btnPause");
             Engine.Run(2);
             Tap("btnResume");
@@ -151,12 +129,10 @@ namespace Game.Tests
         [Fact]
         public void GivingUpInAScenarioHandsItThePointsSoFarAndReturnsToIt()
         {
-            Scenes.Start(prefs, "SceneMenu");
-            Global.Instance.StartGame("Fair");
-            Engine.Run(2);
+            StartFair(2);
             Minigames.StartMinigame("Geo");
             Engine.Run(2);
-            TurnHelpPages();
+            TurnHelpPages(3);
             Player.Tap(X, Y);
             Player.Tap(X, Y);
             double score = Game.score;

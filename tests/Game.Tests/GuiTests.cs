@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -16,30 +15,12 @@ namespace Game.Tests
         public GuiTests()
         {
             Engine.Reset();
-            Engine.ResourcesPath = FindResources();
+            Engine.ResourcesPath = Scenes.FindResources();
         }
 
         public void Dispose()
         {
             Engine.Reset();
-        }
-
-        // 002_Assets/Resources above the test's base directory, or above this source file (for a
-        // build whose output lies outside the checkout).
-        private static string FindResources([CallerFilePath] string source = "")
-        {
-            foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(source) })
-            {
-                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    string path = Path.Combine(dir.FullName, "002_Assets", "Resources");
-                    if (Directory.Exists(path))
-                    {
-                        return path;
-                    }
-                }
-            }
-            throw new DirectoryNotFoundException("002_Assets/Resources");
         }
 
         [Theory]

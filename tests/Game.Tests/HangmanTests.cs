@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using EasyScript;
@@ -13,19 +11,11 @@ namespace Game.Tests
     // Hangman played through the start, reading the screen as dump shows it. Opened directly its
     // questions come unshuffled: AVALIAÇÃO, QUOTATION, TRADE FAIR (CountLimit 3 of 4).
     [Collection("Engine")]
-    public class HangmanTests : IDisposable
+    public class HangmanTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), "hangman-" + Path.GetRandomFileName());
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
-
         private static HangmanQuizData Quiz
         {
-            get { return ((MinigameHangman)UnityEngine.Object.FindObjectOfType(typeof(MinigameHangman))).Quizdata; }
+            get { return Find<MinigameHangman>().Quizdata; }
         }
 
         private void Open()
@@ -35,23 +25,7 @@ namespace Game.Tests
             Quiz.Shuffle = false;
             Application.LoadLevel(HangmanScene.Name);
             Engine.Run(1);
-            TurnHelpPages();
-        }
-
-        private static void TurnHelpPages()
-        {
-            Assert.NotNull(Player.Find("helpimage1"));
-            for (var page = 0; page < 3; page++)
-            {
-                Player.Tap(512, 300);
-            }
-            Assert.Null(Player.Find("InstructionBox"));
-        }
-
-        private static void Tap(string name, float wait = 0)
-        {
-            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
-            Engine.Run(wait);
+            TurnHelpPages(3);
         }
 
         // The labels on screen whose text matches, as (x, y, width, height, text).
@@ -104,7 +78,7 @@ namespace Game.Tests
             Engine.Run(2);
             Assert.Equal(HangmanScene.Name, Scenes.Current);
 
-            TurnHelpPages();
+            TurnHelpPages(3);
             var question = Quiz.Questions.Single(q => Player.Find(q.Hint) != null);
             Assert.Equal(question.Word.Count(c => c != ' '), Regex.Matches(Player.Dump(), "sprite underscore").Count);
             Assert.Equal("", Revealed());
@@ -174,7 +148,7 @@ namespace Game.Tests
             Assert.Equal("correct", Press("A"));
 
             Tap("iconInfo");
-            TurnHelpPages();
+            TurnHelpPages(3);
             Tap("btnPause", 2.5f);
             Tap("btnExitMainMenu", 3);
             Assert.Equal("SceneMenu", Scenes.Current);
@@ -191,19 +165,16 @@ namespace Game.Tests
         [Fact]
         public void AScenarioScriptStartsItAndTheExitButtonReturnsToTheScenario()
         {
-            Scenes.Start(prefs, "SceneMenu");
-            Global.Instance.StartGame("Fair");
-            Engine.Run(2);
+            StartFair(2);
             for (var i = 0; i < 10 && Player.Tap("SpeechClick"); i++)
             {
                 Engine.Run(0.5f);
             }
-            var game = (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
-            game.Script.Run(EasyProgram.FromEasy("StartMinigame(\"Hangman\");", "test"));
+            Find<GameManager>().Script.Run(EasyProgram.FromEasy("StartMinigame(\"Hangman\");", "test"));
             Engine.Run(3);
             Assert.Equal(HangmanScene.Name, Scenes.Current);
 
-            TurnHelpPages();
+            TurnHelpPages(3);
             Tap("btn_Exit", 2);
             Assert.Equal("SceneGameplay", Scenes.Current);
             Assert.NotNull(Global.Instance.GameState);

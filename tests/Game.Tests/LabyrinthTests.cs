@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -10,18 +9,11 @@ namespace Game.Tests
     // The Labyrinth minigame played through the start: the thumb pad, the delivery points, the stairs
     // and the exit; the delivery points are reached by putting the player on them.
     [Collection("Engine")]
-    public class LabyrinthTests : IDisposable
+    public class LabyrinthTests : Played
     {
         private const string WrongPlace = "Não é aqui que tem que entregar isso não.";
 
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
         private Labyrinth game;
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
 
         private Transform Body
         {
@@ -47,9 +39,7 @@ namespace Game.Tests
         {
             if (scenario)
             {
-                Scenes.Start(prefs, "SceneMenu");
-                Global.Instance.StartGame("Fair");
-                Engine.Run(3);
+                StartFair(3);
                 Assert.Equal("SceneGameplay", Scenes.Current);
                 Minigames.StartMinigame("Labyrinth");
                 Engine.Run(3);
@@ -59,7 +49,7 @@ namespace Game.Tests
                 Scenes.Start(prefs, "MinigameLabyrinth");
                 Engine.Run(1);
             }
-            game = (Labyrinth)UnityEngine.Object.FindObjectOfType(typeof(Labyrinth));
+            game = Find<Labyrinth>();
         }
 
         // Taps through what the narrator says.
@@ -74,9 +64,8 @@ namespace Game.Tests
 
         private static void Thumb(float dx, float dy)
         {
-            var thumb = Player.ScreenRect(Player.Find("Arrow"));
-            float x = thumb.x + thumb.width / 2, y = thumb.y + thumb.height / 2;
-            Player.Drag(x, y, x + dx, y + dy);
+            var thumb = Player.Centre(Player.ScreenRect(Player.Find("Arrow")));
+            Player.Drag(thumb.x, thumb.y, thumb.x + dx, thumb.y + dy);
         }
 
         private void Reach(Vector3 place)
@@ -181,8 +170,7 @@ namespace Game.Tests
             var paused = Timer;
             Engine.Run(1);
             Assert.Equal(paused, Timer);
-            Assert.True(Player.Tap("btnResume"));
-            Engine.Run(2);
+            Tap("btnResume", 2);
 
             // Once resumed, the clock runs, and the narrator stops it again.
             Reach(game.TriggerList[0].transform.position);

@@ -9,27 +9,13 @@ namespace Game.Tests
 {
     // The language screen and the menus, played through the start as a player would.
     [Collection("Engine")]
-    public class MenuTests : IDisposable
+    public class MenuTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
-
         // The main menu, once its opening animation is over.
         private void Menu()
         {
             Scenes.Start(prefs, "SceneMenu");
             Engine.Run(4.5f);
-        }
-
-        private static void Tap(string name, float wait = 1.5f)
-        {
-            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
-            Engine.Run(wait);
         }
 
         private static string Shown(params string[] names)
@@ -45,7 +31,7 @@ namespace Game.Tests
             Assert.NotNull(Player.Find("Choose your language"));
             Assert.All(Global.Languages, l => Assert.NotNull(Player.Find("btnOptLanguage" + l.ToUpperInvariant())));
 
-            Tap("btnOptLanguageES");
+            Tap("btnOptLanguageES", 1.5f);
             Assert.Equal("SceneMenu", Scenes.Current);
             Assert.Equal("es", Global.Instance.Language);
             Assert.Contains("\"es\"", File.ReadAllText(prefs));
@@ -57,15 +43,15 @@ namespace Game.Tests
             Menu();
             foreach (var (button, menu) in new[] { ("btnStartGame", "ScenarioMenu"), ("Minigames", "MinigamesMenu"), ("iconSettings", "SettingsMenu"), ("iconInfo", "CreditsMenu") })
             {
-                Tap(button);
+                Tap(button, 1.5f);
                 Assert.Equal(menu, Shown("MainMenu", menu));
-                Tap("btnBack");
+                Tap("btnBack", 1.5f);
                 Assert.Equal("MainMenu", Shown("MainMenu", menu));
             }
 
-            Tap("iconSettings");
-            Tap("iconInfo");
-            Tap("btnBack");
+            Tap("iconSettings", 1.5f);
+            Tap("iconInfo", 1.5f);
+            Tap("btnBack", 1.5f);
             Assert.NotNull(Player.Find("SettingsMenu"));
         }
 
@@ -73,7 +59,7 @@ namespace Game.Tests
         public void SettingsChangeTheLanguageAndVolumeAndTheNextRunKeepsThem()
         {
             Menu();
-            Tap("iconSettings");
+            Tap("iconSettings", 1.5f);
             Tap("btnOptLanguagePT", 0);
             var bar = Player.ScreenRect(Player.Find("GuiSlider"));
             var handle = Player.ScreenRect(Player.Find("Handle"));
@@ -86,8 +72,8 @@ namespace Game.Tests
             Player.Drag(bar.xMax, bar.y + bar.height / 2, bar.x + bar.width / 4, bar.y + bar.height / 2);
             var volume = Global.Instance.SoundVolume;
 
-            Tap("btnBack");
-            Tap("btnStartGame");
+            Tap("btnBack", 1.5f);
+            Tap("btnStartGame", 1.5f);
             Assert.NotNull(Player.Find("Novo"));
 
             Menu();
@@ -100,7 +86,7 @@ namespace Game.Tests
         {
             Menu();
             PlayerPrefs.SetString("Fair", "saved");
-            Tap("iconSettings");
+            Tap("iconSettings", 1.5f);
             Tap("btnDeleteAll", 0.5f);
             Tap("NO", 0.5f);
             Assert.True(PlayerPrefs.HasKey("Fair"));
@@ -133,11 +119,11 @@ namespace Game.Tests
         public void AScenarioFrameShowsItsProgressTellsItsDescriptionAndStartsIt()
         {
             Menu();
-            Tap("btnStartGame");
+            Tap("btnStartGame", 1.5f);
             Assert.NotNull(Player.Find("New"));
             PlayerPrefs.SetString("Fair", new SaveGame.SaveEntry { Name = "Progress", Value1 = "0.25" }.ToString());
-            Tap("btnBack");
-            Tap("btnStartGame");
+            Tap("btnBack", 1.5f);
+            Tap("btnStartGame", 1.5f);
             Assert.NotNull(Player.Find("25%"));
 
             Tap("ScenarioFrame0/GuiButton", 0.5f);
@@ -159,7 +145,7 @@ namespace Game.Tests
         public void DraggingTheMinigameCarouselMovesAndSnapsAndATapStartsTheMinigame()
         {
             Menu();
-            Tap("Minigames");
+            Tap("Minigames", 1.5f);
             Player.Drag(700, 400, 400, 400);
             Engine.Run(3);
             var frame = Player.ScreenRect(Player.Find("ScenarioFrame1/Frame"));

@@ -103,7 +103,7 @@ namespace Game.Tests
         }
 
         // Writes a GNU gettext .mo file: header, then the original and translation tables, then the strings.
-        private static byte[] BuildMo(params string[] pairs)
+        internal static byte[] BuildMo(params string[] pairs)
         {
             var count = pairs.Length / 2;
             var strings = new MemoryStream();

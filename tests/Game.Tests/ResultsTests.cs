@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using Obrerix.Serialization;
@@ -9,15 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Engine")]
-    public class ResultsTests : IDisposable
+    public class ResultsTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), "results-" + Path.GetRandomFileName());
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
 
         private static Scores Scores()
         {
@@ -60,10 +51,8 @@ namespace Game.Tests
         // script (the pen: SetScore and EndGame), going on through its speech.
         private void FinishFair(params float[] values)
         {
-            Scenes.Start(prefs, "SceneMenu");
-            Global.Instance.StartGame("Fair");
-            Engine.Run(3);
-            var game = (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
+            StartFair(3);
+            var game = Find<GameManager>();
             var state = game.State.Dynamic;
             var ids = new[] { "welcome", "organisation", "research", "networking", "negotiation" };
             for (var i = 0; i < values.Length; i++)
@@ -90,12 +79,7 @@ namespace Game.Tests
             var scroller = Engine.RootObjects.SelectMany(o => o.GetComponentsInChildren<GuiContainer>()).First(c => c.name == "Scroller");
             return scroller.GetComponentsInChildren<GuiObject>()
                 .Where(o => o.name == kind || (o as GuiSprite)?.Sprite.SpriteName == kind)
-                .Select(o => ((o as GuiLabel)?.Text, Centre(Player.ScreenRect(o)))).ToArray();
-        }
-
-        private static Vector2 Centre(Rect rect)
-        {
-            return new Vector2(rect.x + rect.width / 2, rect.y + rect.height / 2);
+                .Select(o => ((o as GuiLabel)?.Text, Player.Centre(Player.ScreenRect(o)))).ToArray();
         }
 
         [Fact]
@@ -157,13 +141,11 @@ namespace Game.Tests
         {
             FinishFair();
 
-            Assert.True(Player.Tap("btnExit"));
-            Engine.Run(6f);
+            Tap("btnExit", 6);
             Assert.Equal("SceneMenu", Scenes.Current);
             Assert.Null(Global.Instance.GameState);
-            Assert.True(Player.Tap("btnStartGame"));
-            Engine.Run(1.5f);
-            Assert.True(Player.Find("New") != null, Player.Dump());
+            Tap("btnStartGame", 1.5f);
+            Shows("New");
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using MinigameWordsoup;
@@ -11,21 +10,8 @@ namespace Game.Tests
     // The word soup played through the start on its shipped 8x8 board: MARKET on the top row,
     // PROFIT down the last column, SALES down a diagonal and CLIENT backwards on the last row.
     [Collection("Engine")]
-    public class WordsoupTests : IDisposable
+    public class WordsoupTests : Played
     {
-        private readonly string prefs = Path.Combine(Path.GetTempPath(), "wordsoup-" + Path.GetRandomFileName());
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            File.Delete(prefs);
-        }
-
-        private static T Find<T>() where T : Component
-        {
-            return (T) UnityEngine.Object.FindObjectOfType(typeof(T));
-        }
-
         // Which tips of the list are marked found, as "+" or "-".
         private static string Marked()
         {
@@ -42,39 +28,26 @@ namespace Game.Tests
         // the help pages turned over.
         private void Open(bool scenario = false)
         {
-            Scenes.Start(prefs, "SceneMenu");
             if (scenario)
             {
-                Global.Instance.StartGame("Fair");
-                Engine.Run(2);
+                StartFair(2);
+            }
+            else
+            {
+                Scenes.Start(prefs, "SceneMenu");
             }
             Minigames.StartMinigame("Wordsoup");
             Engine.Run(2);
-            TurnHelpPages();
-        }
-
-        private static void TurnHelpPages()
-        {
-            for (var page = 1; page <= 4; page++)
-            {
-                Assert.NotNull(Player.Find("helpimage" + page));
-                Player.Tap(512, 300);
-            }
-            Assert.Null(Player.Find("InstructionBox"));
+            TurnHelpPages(4);
         }
 
         // Presses on one tile, drags and releases on the other.
         private static void Select(int col1, int row1, int col2, int row2)
         {
             var board = Find<WordsoupBoard>();
-            var from = Player.ScreenRect(board.GetTile(col1, row1));
-            var to = Player.ScreenRect(board.GetTile(col2, row2));
-            Player.Drag(from.x + from.width / 2, from.y + from.height / 2, to.x + to.width / 2, to.y + to.height / 2);
-        }
-
-        private static void Tap(string name)
-        {
-            Assert.True(Player.Tap(name), name + " is not on screen:\n" + Player.Dump());
+            var from = Player.Centre(Player.ScreenRect(board.GetTile(col1, row1)));
+            var to = Player.Centre(Player.ScreenRect(board.GetTile(col2, row2)));
+            Player.Drag(from.x, from.y, to.x, to.y);
         }
 
         [Fact]
@@ -153,7 +126,7 @@ namespace Game.Tests
 
             Tap("iconInfo");
             Assert.Null(Player.Find("btnPause"));
-            TurnHelpPages();
+            TurnHelpPages(4);
             Tap("btnPause");
             Engine.Run(2);
             Tap("btnResume");
