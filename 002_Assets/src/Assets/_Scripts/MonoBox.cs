@@ -97,12 +97,12 @@ public abstract class MonoBox : MonoBehaviour
     /// </summary>
     public float ScaledWidth
     {
-        get { return Width * WorldScale().x; }
+        get { return Width * transform.lossyScale.x; }
     }
 
     public float ScaledHeight
     {
-        get { return Height * WorldScale().y; }
+        get { return Height * transform.lossyScale.y; }
     }
 
     /// <summary>
@@ -160,15 +160,5 @@ public abstract class MonoBox : MonoBehaviour
             boxCollider.center = new Vector3(size.x / 2, -size.y / 2, 0);
             boxCollider.size = new Vector3(size.x, size.y, 0);
         }
-    }
-
-    private Vector3 WorldScale()
-    {
-        Vector3 scale = Vector3.one;
-        for (Transform current = transform; current != null; current = current.parent)
-        {
-            scale = new Vector3(scale.x * current.localScale.x, scale.y * current.localScale.y, scale.z * current.localScale.z);
-        }
-        return scale;
     }
 }
