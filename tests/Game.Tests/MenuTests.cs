@@ -26,12 +26,17 @@ namespace Game.Tests
         [Fact]
         public void TheFirstScreenSetsAndSavesTheLanguageAndOpensTheMenu()
         {
+            // Typed as at the start's prompt.
+            var printed = new System.Collections.Generic.List<string>();
             Scenes.Start(prefs);
-            Engine.Run(1.5f);
-            Assert.NotNull(Player.Find("Choose your language"));
-            Assert.All(Global.Languages, l => Assert.NotNull(Player.Find("btnOptLanguage" + l.ToUpperInvariant())));
+            Assert.True(Player.Execute("wait 1.5", printed.Add));
+            Assert.True(Player.Execute("dump", printed.Add));
+            Assert.Contains("\"Choose your language\"", printed[0]);
+            Assert.All(Global.Languages, l => Assert.Contains("sprite btnOptLanguage" + l.ToUpperInvariant(), printed[0]));
 
-            Tap("btnOptLanguageES", 1.5f);
+            Assert.True(Player.Execute("tap btnOptLanguageES", printed.Add));
+            Assert.True(Player.Execute("wait 1", printed.Add));
+            Assert.Single(printed);
             Assert.Equal("SceneMenu", Scenes.Current);
             Assert.Equal("es", Global.Instance.Language);
             Assert.Contains("\"es\"", File.ReadAllText(prefs));
