@@ -45,7 +45,8 @@ namespace Game.Tests
             Open();
             Assert.NotNull(Player.Find("Press anywhere to start the game"));
 
-            Player.Tap(X, Y);
+            // Anywhere: here a corner that misses the globe too.
+            Player.Tap(20, 740);
             Assert.NotNull(Player.Find("This tower guarded the mouth of the river Tagus. Where does it stand?"));
             Rect small = Player.ScreenRect(Player.Find("belem"));
             Tap("belem");

@@ -269,7 +269,7 @@ namespace MinigameGeo {
     private void OnGameObjectTap(GameObject obj, RaycastHit hitInfo) {
       if (currentState == GameState.Title) {
         // A GUI object was tapped
-        if (obj.GetComponent(typeof (GuiObject)) != null) {
+        if (obj != null && obj.GetComponent(typeof (GuiObject)) != null) {
           return;
         }
 
