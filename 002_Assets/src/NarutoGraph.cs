@@ -74,6 +74,7 @@ public class NarutoGraph : MonoBehaviour
         mesh.RecalculateBounds();
         mesh.RecalculateNormals();
         
+        Destroy(meshFilter.sharedMesh);
         meshFilter.sharedMesh = mesh;
     }
 

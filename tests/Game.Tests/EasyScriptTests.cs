@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using EasyScript;
@@ -95,6 +96,22 @@ after = 1;
             Assert.Null(EasyProgram.FromEasy("x = 1;\n  $", "lex.es", null, callback));
 
             Assert.Equal(new[] { "parse.es:2:4", "lex.es:2:2" }, errors);
+        }
+
+        [Fact]
+        public void AFailedOrAbandonedRunLetsTheNextRunGoOn()
+        {
+            var vm = new VirtualMachine();
+            vm.RegisterFunction("Fail", parameters => throw new InvalidOperationException());
+            vm.RegisterFunction("Wait", Wait);
+
+            Assert.Throws<InvalidOperationException>(() => vm.ExecuteImmediate(EasyProgram.FromEasy("Fail();", "fail.es")));
+            var run = vm.ExecuteCoroutine(EasyProgram.FromEasy("Wait(5);", "wait.es"));
+            run.MoveNext();
+            ((IDisposable)run).Dispose();
+            vm.ExecuteImmediate(EasyProgram.FromEasy("x = 1;", "next.es"));
+
+            Assert.Equal(1d, vm.GetVar("x"));
         }
 
         [Fact]

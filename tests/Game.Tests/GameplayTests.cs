@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using EasyScript;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -173,6 +174,14 @@ namespace Game.Tests
             Engine.Run(9);
             Assert.Equal(0d, Var("answer"));
             Assert.Equal(0f, Game.State.Dynamic.Scores.GetScoreChallenge("networking"));
+
+            // Only four choices show; picking a bad one while a good one is hidden goes without fault.
+            Finish();
+            Game.Script.Run(EasyProgram.FromEasy("AddChoice(0, \"a\", \"bad\"); AddChoice(0, \"b\"); AddChoice(0, \"c\"); AddChoice(0, \"d\"); AddChoice(1, \"e\", \"good\"); picked = ShowChoices(false, \"Pick\");", "five"));
+            Until("Pick");
+            Assert.Null(Player.Find("e"));
+            Assert.DoesNotContain("Exception", Printed(() => Tap("a", 2)));
+            Assert.Equal(0d, Var("picked"));
         }
 
         [Fact]

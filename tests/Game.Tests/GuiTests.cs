@@ -92,6 +92,10 @@ namespace Game.Tests
             Assert.Equal("ddd", text.Lines[0].Text);
             Assert.Equal(Color.red, text.Lines[0].Runs[0].Color);
             Assert.Equal(Color.white, text.Lines[1].Runs[0].Color);
+
+            // A see-through box makes its tagged and untagged text equally see-through.
+            text.Color = new Color(1, 1, 1, 0.5f);
+            Assert.Equal(new[] { 0.5f, 0.5f }, new[] { text.Lines[0].Runs[0].Color.a, text.Lines[1].Runs[0].Color.a });
         }
 
         [Fact]
@@ -133,6 +137,16 @@ namespace Game.Tests
 
             Assert.Equal(1, taps);
             Assert.Equal("btnStartGame", button.Sprite.SpriteName);
+        }
+
+        [Fact]
+        public void AVerticalSwipeControllerFollowsUpAndDownDrags()
+        {
+            var swipe = new SwipeController(InputManager.Instance, false) { itemCount = 5, useSwipe = false };
+
+            Player.Drag(500, 600, 500, 300);
+
+            Assert.Equal(3f, swipe.targetValue);
         }
 
         private static void Tap(float x, float y)

@@ -164,6 +164,10 @@ namespace Game.Tests
         public void PauseStopsTheClockAndExitAsksToQuitAndYesLeavesForTheMenu()
         {
             Start();
+            // Resuming while the narrator speaks leaves the clock stopped until the speech ends.
+            Tap("btnPause", 2);
+            Tap("btnResume", 2);
+            Assert.Equal("00:00:00", Timer);
             Listen();
             Player.Tap("btnPause");
             Engine.Run(2);

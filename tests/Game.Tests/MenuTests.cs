@@ -165,18 +165,7 @@ namespace Game.Tests
         public void ShareButtonsOpenTheirUrlAndEscapeQuits()
         {
             Menu();
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Tap("btnLinkedin", 0);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("OpenURL: https://www.linkedin.com/shareArticle", output.ToString());
+            Assert.Contains("OpenURL: https://www.linkedin.com/shareArticle", Printed(() => Tap("btnLinkedin", 0)));
 
             Player.Key(KeyCode.Escape);
             Assert.True(Engine.QuitRequested);

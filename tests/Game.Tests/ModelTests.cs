@@ -144,6 +144,7 @@ namespace Game.Tests
 
             var pot = Localization.CreatePOT(new[] { "Hello", "Yes" });
             Assert.Equal("msgid \"Hello\"\nmsgstr \"\"\n\nmsgid \"Yes\"\nmsgstr \"\"\n\n".Replace("\n", Environment.NewLine), pot);
+            Assert.StartsWith(@"msgid ""Say \""hi\"" \\ bye\n""", Localization.CreatePOT(new[] { "Say \"hi\" \\ bye\n" }));
         }
     }
 }

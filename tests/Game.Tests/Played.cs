@@ -36,6 +36,23 @@ namespace Game.Tests
             Engine.Run(wait);
         }
 
+        // What the game prints while it does that.
+        protected static string Printed(Action action)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         // The help pages a minigame shows first or from its info icon, turned one tap each.
         protected static void TurnHelpPages(int pages)
         {

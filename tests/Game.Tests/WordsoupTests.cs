@@ -68,6 +68,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheQuizTextKeepsItsQuestionsPastAnEndingBlankLine()
+        {
+            var quiz = new WordsoupQuizData { data = "2,1\nAB\n\nAB,the first two\nBA,backwards\n\n" };
+
+            quiz.Rebuild();
+
+            Assert.Equal(new[] { "AB", "BA" }, quiz.questions.Select(question => question.Word));
+        }
+
+        [Fact]
         public void ALineOverAWordFindsItOnceAndOtherSelectionsAreDropped()
         {
             Open();

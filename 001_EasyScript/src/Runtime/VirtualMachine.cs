@@ -27,23 +27,25 @@ namespace EasyScript {
         public IEnumerator ExecuteCoroutine(EasyProgram program) {
             if (program == null || isRunning) { yield break; }
             BeginRun(program);
-            while (currentInstruction < program.Count) {
-                if (abort) {
-                    EndRun();
-                    yield break;
+            try {
+                while (currentInstruction < program.Count) {
+                    if (abort) {
+                        yield break;
+                    }
+                    var instruction = program[currentInstruction];
+                    currentInstruction += 1;
+                    if ((instruction.Opcode == EasyInstructionType.CALL) && (symbolTable.TryGetCoroutine(instruction.Parameter as string, out var coroutine))) {
+                        var parameters = ReadFunctionParameters();
+                        var iterator = (IEnumerator)coroutine(parameters);
+                        while (iterator.MoveNext()) { yield return iterator.Current; }
+                        operandStack.Push(iterator.Current ?? false);
+                    } else {
+                        RunImmediateInstruction(instruction);
+                    }
                 }
-                var instruction = program[currentInstruction];
-                currentInstruction += 1;
-                if ((instruction.Opcode == EasyInstructionType.CALL) && (symbolTable.TryGetCoroutine(instruction.Parameter as string, out var coroutine))) {
-                    var parameters = ReadFunctionParameters();
-                    var iterator = (IEnumerator)coroutine(parameters);
-                    while (iterator.MoveNext()) { yield return iterator.Current; }
-                    operandStack.Push(iterator.Current ?? false);
-                } else {
-                    RunImmediateInstruction(instruction);
-                }
+            } finally {
+                EndRun();
             }
-            EndRun();
         }
         public void ExecuteImmediate(EasyProgram program) {
             var iterator = ExecuteCoroutine(program);

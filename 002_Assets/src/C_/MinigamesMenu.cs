@@ -104,7 +104,7 @@ public class MinigamesMenu
         scroller.SetTarget(index);
     }
 
-    private void OnDestroy()
+    public void OnDestroy()
     {
         scroller.Dispose();
     }

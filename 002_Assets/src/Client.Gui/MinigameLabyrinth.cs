@@ -139,6 +139,8 @@ namespace MinigameLabyrinth
 
         private bool paused;
 
+        private GuiMessageBox quitBox;
+
         public IEnumerator MessageThePlayer(string message, AudioClip audio, Action callback)
         {
             this.stoped = true;
@@ -150,7 +152,7 @@ namespace MinigameLabyrinth
             this.InitialInstruction = message;
             this.speech.SetSpeaker(AvatarType.Narrator);
             yield return this.StartCoroutine(this.speech.Speak(message, false));
-            this.stoped = false;
+            this.stoped = this.paused || this.quitBox != null;
             SystemHelper.Run(callback);
         }
 
@@ -202,7 +204,7 @@ namespace MinigameLabyrinth
         private void QuitLabyrinth()
         {
             this.stoped = true;
-            root.CreateMessageBox(
+            this.quitBox = root.CreateMessageBox(
                 MonoSingleton<Global>.Instance.GuiSpriteSheet,
                 MonoSingleton<Global>.Instance.FontNormal,
                 this.QuitMessage.GetLocalizedString(),
@@ -367,7 +369,7 @@ namespace MinigameLabyrinth
             {
                 if (!Pause.gameObject.activeSelf)
                 {
-                    this.stoped = false;
+                    this.stoped = this.speech.Container.Visible;
                     this.paused = false;
                 }
             }

@@ -53,7 +53,7 @@ namespace MinigameWordsoup
                     for (var x = 0; x < cols; x++)
                     {
                         var index = x + (y * cols);
-                        tiles[index] = row[x] == '.' ? string.Empty : row[x].ToString(CultureInfo.InvariantCulture);
+                        tiles[index] = x >= row.Length || row[x] == '.' ? string.Empty : row[x].ToString(CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -65,6 +65,8 @@ namespace MinigameWordsoup
                 {
                     var question = new WordsoupQuestionData();
                     var col = line.Split(',');
+                    if (col.Length < 2)
+                        continue;
 
                     question.Word = col[0].Trim();
                     question.Tip = col[1].Trim();

@@ -63,6 +63,7 @@ public class Room : MonoBehaviour
 		if (entities.ContainsKey(id))
 		{
 			Debug.Log("Entity with duplicate id: " + id);
+			Destroy(entity.gameObject);
 			return;
 		}
 

@@ -78,8 +78,10 @@ namespace EasyScript
                     error(ex.Message, ex.File, ex.Line, ex.Column);
                 return null;
             }
-            catch
+            catch (Exception ex)
             {
+                if (error != null)
+                    error(ex.Message, file, 0, 0);
                 return null;
             }
         }

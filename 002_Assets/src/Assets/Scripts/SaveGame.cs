@@ -92,12 +92,12 @@ public class SaveGame
             } else if (entry.Name == "Room") {
                 state.CurrentRoom = entry.Value1;
             } else if (entry.Name == "Var") {
-                if (entry.Type == null) {
+                if (entry.Type == "null") {
                     state.VirtualMachine.SetVar(entry.Value1, null);
                 } else if (entry.Type == "bool") {
                     state.VirtualMachine.SetVar(entry.Value1, bool.Parse(entry.Value2));
                 } else if (entry.Type == "number") {
-                    state.VirtualMachine.SetVar(entry.Value1, double.Parse(entry.Value2));
+                    state.VirtualMachine.SetVar(entry.Value1, double.Parse(entry.Value2, CultureInfo.InvariantCulture));
                 } else if (entry.Type == "string") {
                     state.VirtualMachine.SetVar(entry.Value1, entry.Value2);
                 }
@@ -192,7 +192,7 @@ public class SaveGame
         entry.Value1 = name;
 
         if (value != null) {
-            entry.Value2 = value.ToString();
+            entry.Value2 = Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         if (value == null) {

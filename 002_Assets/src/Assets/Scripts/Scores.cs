@@ -53,7 +53,7 @@ public class Scores
             totalWeight += challenge.Weight;
         }
 
-        return totalValue / totalWeight;
+        return totalWeight > 0 ? totalValue / totalWeight : 0f;
     }
 
     public float GetScoreTotal()

@@ -34,7 +34,7 @@ public class GuiCounter : GuiContainer
         {
             if (current != value)
             {
-                current = Mathf.Clamp(value, 0, count);
+                current = Mathf.Clamp(value, 0, count - 1);
                 
                 UpdateToggled();
             }

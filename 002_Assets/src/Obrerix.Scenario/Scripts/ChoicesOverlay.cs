@@ -134,7 +134,7 @@ public class ChoicesOverlay : Overlay
 
             if ((choices[animateIndex].Color != "good") && (choices[animateIndex].Color != "ignore"))
             {
-                for (var i = 0; i < choices.Count; i++)
+                for (var i = 0; i < visibleCount; i++)
                 {
                     if (i != animateIndex && choices[i].Color == "good")
                     {

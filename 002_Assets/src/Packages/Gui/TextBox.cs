@@ -256,7 +256,7 @@ public class TextBox : MonoBox
     {
         if (runText.Length > 0)
         {
-            Color runColor = colors.Count > 0 ? colors[colors.Count - 1] : color;
+            Color runColor = colors.Count > 0 ? colors[colors.Count - 1] : new Color(color.r, color.g, color.b);
             line.Runs.Add(new Run(runText, new Color(runColor.r, runColor.g, runColor.b, runColor.a * color.a)));
         }
     }

@@ -204,7 +204,7 @@ public class SwipeController : System.IDisposable
         {
             unscaled *= -1;
         }
-        SetTargetValue(targetValue + (unscaled.x) / itemWidth);
+        SetTargetValue(targetValue + (_horizontal ? unscaled.x : unscaled.y) / itemWidth);
     }
 
     private void GestureRelease(Vector2 releasePosition, Vector2 pressPosition)

@@ -160,6 +160,8 @@ public class SceneMenu : MonoBehaviour
         if (null != this.root) {
             UnityEngine.Object.Destroy(this.root.gameObject);
             this.root = null;
+            this.scenarioMenu.Dispose();
+            this.minigamesMenu.OnDestroy();
         }
     }
 

@@ -232,7 +232,7 @@ namespace MinigameBoxes
             //updatelabel
             lives--;
             blocksToMoveLabel.Text = blocksToMoveLabel.Text.Substring(0, 13) + (initalLives - lives)
-                                     + blocksToMoveLabel.Text.Substring(14);
+                                     + blocksToMoveLabel.Text.Substring(blocksToMoveLabel.Text.IndexOf('/'));
             //update difficulty (spawn person and obstacle and maybe in the future move the object)
             UpdateDificulty();
         }

@@ -211,8 +211,9 @@ namespace MinigameGeo {
         }
 
         foreach (KeyValuePair<string, List<GeoQuestionData>> pair in questionsByTags) {
-          List<GeoQuestionData> lq = pair.Value;
-          originalQuestions.Add(lq[Random.Range(0, lq.Count)]);
+          List<GeoQuestionData> lq = pair.Value.Except(originalQuestions).ToList();
+          if (lq.Count > 0)
+            originalQuestions.Add(lq[Random.Range(0, lq.Count)]);
         }
       }
       // Take the original order without tags

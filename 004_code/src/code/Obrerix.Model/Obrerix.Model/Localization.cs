@@ -11,7 +11,7 @@ namespace Obrerix.Serialization
             var pot = new StringBuilder();
             foreach (var value in values)
             {
-                pot.AppendLine("msgid \"" + value + "\"");
+                pot.AppendLine("msgid \"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"");
                 pot.AppendLine("msgstr \"\"");
                 pot.AppendLine();
             }
