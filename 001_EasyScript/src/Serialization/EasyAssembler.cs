@@ -1,11 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace EasyScript {
     public static class EasyAssembler {
         public static byte[] Assemble(EasyProgram program) {
-            byte[] bytes;
             using (var memoryStream = new MemoryStream()) {
                 using (var binaryWriter = new BinaryWriter(memoryStream)) {
                     var count = program.Count;
@@ -37,19 +35,17 @@ namespace EasyScript {
                         }
                     }
                 }
-                bytes = memoryStream.ToArray();
+                return memoryStream.ToArray();
             }
-            return bytes;
         }
         public static EasyProgram Disassemble(byte[] bytes) {
             var code = new List<EasyInstruction>();
-            EasyProgram program;
             using (var memoryStream = new MemoryStream(bytes)) {
                 using (var binaryReader = new BinaryReader(memoryStream)) {
                     while (binaryReader.PeekChar() != -1) {
-                        var node = new EasyInstruction();
-                        node.Opcode = (EasyInstructionType)Enum.ToObject(typeof(EasyInstructionType), binaryReader.ReadByte());
-                        switch (node.Opcode) {
+                        var instruction = new EasyInstruction();
+                        instruction.Opcode = (EasyInstructionType)binaryReader.ReadByte();
+                        switch (instruction.Opcode) {
                             case EasyInstructionType.PUSH_STRING:
                             case EasyInstructionType.LOAD:
                             case EasyInstructionType.STORE:
@@ -60,24 +56,23 @@ namespace EasyScript {
                             case EasyInstructionType.LOAD_ARRAY:
                             case EasyInstructionType.STORE_ARRAY:
                             case EasyInstructionType.PUSH_LSTRING:
-                                node.Parameter = binaryReader.ReadString();
+                                instruction.Parameter = binaryReader.ReadString();
                                 break;
                             case EasyInstructionType.PUSH_DOUBLE:
-                                node.Parameter = binaryReader.ReadDouble();
+                                instruction.Parameter = binaryReader.ReadDouble();
                                 break;
                             case EasyInstructionType.PUSH_INT:
-                                node.Parameter = binaryReader.ReadInt32();
+                                instruction.Parameter = binaryReader.ReadInt32();
                                 break;
                             case EasyInstructionType.PUSH_BOOL:
-                                node.Parameter = binaryReader.ReadBoolean();
+                                instruction.Parameter = binaryReader.ReadBoolean();
                                 break;
                         }
-                        code.Add(node);
+                        code.Add(instruction);
                     }
                 }
-                program = new EasyProgram(code);
             }
-            return program;
+            return new EasyProgram(code);
         }
     }
 }
