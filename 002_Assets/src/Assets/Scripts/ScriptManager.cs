@@ -1134,7 +1134,7 @@ public class ScriptManager : MonoBehaviour
 
 			if (entity != null)
 			{
-				game.Room.StartCoroutine(MoveHelperEntity((RoomEntity)entity, (float)x, (float)y, (float)speed));
+				game.Room.StartCoroutine(MoveHelperEntity(entity, (float)x, (float)y, (float)speed));
 			}
 			else
 			{
@@ -1504,11 +1504,11 @@ public class ScriptManager : MonoBehaviour
 	{
 		string challengeId;
 		double value;
-		bool increment = false;
+		bool overwrite = false;
 
-		if (GetParameters(parameters, out challengeId, out value) || GetParameters(parameters, out challengeId, out value, out increment))
+		if (GetParameters(parameters, out challengeId, out value) || GetParameters(parameters, out challengeId, out value, out overwrite))
 		{
-			game.State.Dynamic.Scores.SetScore(challengeId, (float)value, increment);
+			game.State.Dynamic.Scores.SetScore(challengeId, (float)value, overwrite);
 		}
 		else
 		{
