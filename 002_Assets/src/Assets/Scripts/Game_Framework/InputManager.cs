@@ -119,8 +119,7 @@ public class InputManager : MonoSingleton<InputManager>
             weight += (i + 1);
         }
         avg /= weight;
-        Vector2 delta = end - avg;
-        return delta;
+        return end - avg;
     }
 
     public void GetText(Action<string> onComplete, Action<string> onUpdate = null)
@@ -331,22 +330,22 @@ public class InputManager : MonoSingleton<InputManager>
         {
             if (keyboard.wasCanceled)
             {
-                var pendingRun1 = onKeyboardComplete;
+                var onComplete = onKeyboardComplete;
                 keyboard = null;
                 onKeyboardUpdate = null;
                 onKeyboardComplete = null;
                 isGettingText = false;
-                SystemHelper.Run(pendingRun1, string.Empty);
+                SystemHelper.Run(onComplete, string.Empty);
             }
             else if (keyboard.done)
             {
-                var pendingRun2 = onKeyboardComplete;
+                var onComplete = onKeyboardComplete;
                 string result = keyboard.text;
                 keyboard = null;
                 onKeyboardUpdate = null;
                 onKeyboardComplete = null;
                 isGettingText = false;
-                SystemHelper.Run(pendingRun2, result ?? string.Empty);
+                SystemHelper.Run(onComplete, result ?? string.Empty);
             }
             else
             {
