@@ -52,9 +52,9 @@ public class Room : MonoBehaviour
 		return entities.TryGetValue(entityId, out e)? e : null;
 	}
 
-	public TextEntity GetText(string doodadId)
+	public TextEntity GetText(string textId)
 	{
-		return GetRoomEntity(doodadId) as TextEntity;
+		return GetRoomEntity(textId) as TextEntity;
 	}
 
 	// Adds an entity to the right root game object and adds it to its dictionary of entities
@@ -142,8 +142,8 @@ public class Room : MonoBehaviour
 			sprite.name = "Background";
 			sprite.Parent = transform;
 			
-			w = (float)sprite.Width;
-			h = (float)sprite.Height;
+			w = sprite.Width;
+			h = sprite.Height;
 
 			slices.Add(sprite);
 		}
@@ -207,9 +207,9 @@ public class Room : MonoBehaviour
 		{
 			// First run the created handlers from the scenario
 			this.GameManager.State.Dynamic.IsStartingNewGame = false;
-			var scenarioExtension = GameManager.State.Static.ScenarioData.Extension is ScriptableExtension ? ((ScriptableExtension)GameManager.State.Static.ScenarioData.Extension).Script : null;
-			if (scenarioExtension != null)
-				this.GameManager.Script.Run(scenarioExtension, null);
+			var scenarioScript = GameManager.State.Static.ScenarioData.Extension is ScriptableExtension ? ((ScriptableExtension)GameManager.State.Static.ScenarioData.Extension).Script : null;
+			if (scenarioScript != null)
+				this.GameManager.Script.Run(scenarioScript, null);
 		}
 
 		// Run the created handler for the room, this needs to wait for fading
