@@ -7,8 +7,8 @@ internal class MinigamePauseOverlay : Overlay
     private const float Duration = 2f;
     private bool animating;
     private GuiSprite background;
-    private float buttonFirstStart;
-    private float buttonThirdStart;
+    private float resumeButtonStart;
+    private float exitButtonStart;
     private float buttonsEnd;
     private GuiButton exitButton;
     private GuiButton resumeButton;
@@ -27,13 +27,13 @@ internal class MinigamePauseOverlay : Overlay
         background.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 1, 4));
         if (reverse)
         {
-            resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
-            exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+            resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+            exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
         }
         else
         {
-            resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
-            exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+            resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+            exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
         }
         social.Y = Mathf.Lerp(socialVerticalStart, socialVerticalEnd, Interpolator.Phase(progress, 3, 4));
         shareLabel.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 4, 4));
@@ -41,8 +41,8 @@ internal class MinigamePauseOverlay : Overlay
 
     public void AnimateExitHelp(float progress)
     {
-        resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
-        exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+        resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+        exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
         social.Y = Mathf.Lerp(socialVerticalStart, socialVerticalEnd, Interpolator.Phase(progress, 3, 4));
         shareLabel.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 4, 4));
     }
@@ -74,7 +74,7 @@ internal class MinigamePauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -92,7 +92,7 @@ internal class MinigamePauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp(0f, 1f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp(0f, 1f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -109,7 +109,7 @@ internal class MinigamePauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -185,10 +185,10 @@ internal class MinigamePauseOverlay : Overlay
         socialVerticalEnd = social.Y;
 
         float buttonsVerticalMiddle = shareLabel.RelativeBounds.y;
-        var l = Global.Instance.Language;
+        var language = Global.Instance.Language;
 
-        string language = l != "en" ? "_" + l : string.Empty;
-        resumeButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnResume" + language, "btnResumeHit" + language);
+        string languageSuffix = language != "en" ? "_" + language : string.Empty;
+        resumeButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnResume" + languageSuffix, "btnResumeHit" + languageSuffix);
         var gap = 70f;
         var rect = Rect.MinMaxRect(0.35f, 0, 0.65f, buttonsVerticalMiddle);
         resumeButton.Bounds = resumeButton.RelativeToAbsolute(rect).Fit(resumeButton.OriginalSize,
@@ -197,15 +197,15 @@ internal class MinigamePauseOverlay : Overlay
         resumeButton.Localizable = true;
         resumeButton.TouchTap += ExitPause;
 
-        exitButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnExitMainMenu" + language, "btnExitMainMenuHit" + language);
+        exitButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnExitMainMenu" + languageSuffix, "btnExitMainMenuHit" + languageSuffix);
         exitButton.Bounds = exitButton.RelativeToAbsolute(rect)
             .Fit(exitButton.OriginalSize, FitType.FitWidthMiddle).Translate(0, (resumeButton.Height + gap) / 2f);
         exitButton.TouchTap += ExitGame;
 
         var labelOffset = shareLabel.RelativeToAbsolute(new Vector2(1, 0)).x;
         buttonsEnd = resumeButton.X;
-        buttonFirstStart = buttonsEnd + labelOffset;
-        buttonThirdStart = buttonsEnd + labelOffset;
+        resumeButtonStart = buttonsEnd + labelOffset;
+        exitButtonStart = buttonsEnd + labelOffset;
         Container.Visible = false;
     }
 }

@@ -7,8 +7,8 @@ public class PauseOverlay : Overlay
     private const float Duration = 2f;
     private bool animating;
     private GuiSprite background;
-    private float buttonFirstStart;
-    private float buttonThirdStart;
+    private float resumeButtonStart;
+    private float exitButtonStart;
     private float buttonsEnd;
     private GuiButton exitButton;
     private GuiButton resumeButton;
@@ -31,13 +31,13 @@ public class PauseOverlay : Overlay
         background.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 1, 4));
         if (reverse)
         {
-            resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
-            exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+            resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+            exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
         }
         else
         {
-            resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
-            exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+            resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+            exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
         }
         social.Y = Mathf.Lerp(socialVerticalStart, socialVerticalEnd, Interpolator.Phase(progress, 3, 4));
         shareLabel.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 4, 4));
@@ -45,8 +45,8 @@ public class PauseOverlay : Overlay
 
     public void AnimateExitHelp(float progress)
     {
-        resumeButton.X = Mathf.Lerp(buttonFirstStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
-        exitButton.X = Mathf.Lerp(buttonThirdStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
+        resumeButton.X = Mathf.Lerp(resumeButtonStart, buttonsEnd, Interpolator.Phase(progress, 9, 16, 8));
+        exitButton.X = Mathf.Lerp(exitButtonStart, buttonsEnd, Interpolator.Phase(progress, 7, 16, 8));
         social.Y = Mathf.Lerp(socialVerticalStart, socialVerticalEnd, Interpolator.Phase(progress, 3, 4));
         shareLabel.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 4, 4));
     }
@@ -80,7 +80,7 @@ public class PauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp(1f, 0f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -98,7 +98,7 @@ public class PauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp(0f, 1f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp(0f, 1f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -115,7 +115,7 @@ public class PauseOverlay : Overlay
             yield break;
         }
         animating = true;
-        IEnumerator firstInterpolator = Interpolator.Lerp( 1f, 0f, 2f);
+        IEnumerator firstInterpolator = Interpolator.Lerp( 1f, 0f, Duration);
         while (firstInterpolator.MoveNext())
         {
             float progress = (float)firstInterpolator.Current;
@@ -217,8 +217,8 @@ public class PauseOverlay : Overlay
 
         var labelOffset = shareLabel.RelativeToAbsolute(new Vector2(1, 0)).x;
         buttonsEnd = resumeButton.X;
-        buttonFirstStart = buttonsEnd + labelOffset;
-        buttonThirdStart = buttonsEnd + labelOffset;
+        resumeButtonStart = buttonsEnd + labelOffset;
+        exitButtonStart = buttonsEnd + labelOffset;
         Container.Visible = false;
     }
 }
