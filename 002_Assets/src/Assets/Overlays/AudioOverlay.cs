@@ -8,7 +8,7 @@ public class AudioOverlay : Overlay
     private GameManager game;
     private bool skip;
     private GuiSprite audioIcon;
-    private float baseValue;
+    private float baseY;
 
     public static AudioOverlay Create(GuiContainer parent, GameManager game)
     {
@@ -85,7 +85,7 @@ public class AudioOverlay : Overlay
 
         audioIcon = Container.CreateSprite(false, MonoSingleton<Global>.Instance.GuiSpriteSheet, "SoundIndication");
         audioIcon.Bounds = BoundsHelper.Fit(BoundsHelper.Padding(audioIcon.RelativeToAbsolute(Rect.MinMaxRect(0.9f, 0.12f, 1f, 0.22f)), 10), audioIcon.OriginalSize);
-        baseValue = audioIcon.Y;
+        baseY = audioIcon.Y;
 
         Container.Visible = false;
     }
@@ -94,7 +94,7 @@ public class AudioOverlay : Overlay
     {
         if (Container.Visible)
         {
-            audioIcon.Y = baseValue + Mathf.Sin(Time.time*10)*5;
+            audioIcon.Y = baseY + Mathf.Sin(Time.time*10)*5;
         }
     }
 }

@@ -129,8 +129,8 @@ public class ChoicesOverlay : Overlay
         {
             timer += Time.deltaTime;
             var choiceItem = choiceItems[animateIndex];
-            var color = (Mathf.Sin(timer*AnimateSpeed) + 1)/2;
-            choiceItem.Color = Color.Lerp(Color.white, GetChoiceColor(choices[animateIndex]), color);
+            var blend = (Mathf.Sin(timer*AnimateSpeed) + 1)/2;
+            choiceItem.Color = Color.Lerp(Color.white, GetChoiceColor(choices[animateIndex]), blend);
 
             if ((choices[animateIndex].Color != "good") && (choices[animateIndex].Color != "ignore"))
             {
@@ -163,10 +163,10 @@ public class ChoicesOverlay : Overlay
 
     public static ChoicesOverlay Create(GuiContainer parent, GameManager manager)
     {
-        var container = Create<ChoicesOverlay>(parent, "Choices");
-        container.Initialize(manager);
+        var overlay = Create<ChoicesOverlay>(parent, "Choices");
+        overlay.Initialize(manager);
 
-        return container;
+        return overlay;
     }
 
     public IEnumerator ShowChoices(bool shuffle, string title, float timeLimit)

@@ -16,10 +16,10 @@ public class HudOverlay : Overlay
 
     public static HudOverlay Create(GuiContainer parent, GameManager manager)
     {
-        var container = Create<HudOverlay>(parent, "Hud");
-        container.Initialize(manager);
+        var overlay = Create<HudOverlay>(parent, "Hud");
+        overlay.Initialize(manager);
 
-        return container;
+        return overlay;
     }
 
     public void SetProgress(float value)
