@@ -179,12 +179,12 @@ public class SpeechOverlay : Overlay
 		guiAnimatedSprite.UpdateSizeWhenFrameChanged = false;
 		guiAnimatedSprite.Z = 1.5f;
 
-		var diff = position / 2;
+		var left = position / 2;
 
 		guiAnimatedSprite.Bounds = 
 			BoundsHelper.Fit (
 				BoundsHelper.Padding (
-					guiAnimatedSprite.RelativeToAbsolute (Rect.MinMaxRect (diff, 0, diff + 0.5f, 1)), 
+					guiAnimatedSprite.RelativeToAbsolute (Rect.MinMaxRect (left, 0, left + 0.5f, 1)), 
 					100, 100, 100, 0),
 				guiAnimatedSprite.OriginalSize, FitType.FitHeightCenter, 1);
 		return guiAnimatedSprite;
@@ -216,8 +216,7 @@ public class SpeechOverlay : Overlay
 				return null;
 
 			}
-			GuiAnimatedSprite animSprite = CreateAnimatedSprite (currentAvatar.Sheet, oldAnimation, spriteAnimation, currentAvatar.Position);
-			return animSprite;
+			return CreateAnimatedSprite (currentAvatar.Sheet, oldAnimation, spriteAnimation, currentAvatar.Position);
 		}
 	}
 
@@ -392,8 +391,8 @@ public class SpeechOverlay : Overlay
 
 	void Update ()
 	{
-		float alpha = Mathf.Sin (Time.time * 5.0f);
-		tapIcon.Alpha = 0.5f - (alpha * 0.3f);
+		float wave = Mathf.Sin (Time.time * 5.0f);
+		tapIcon.Alpha = 0.5f - (wave * 0.3f);
 	}
 
 	bool WaitingForTap ()

@@ -17,8 +17,7 @@ public class TooltipOverlay : Overlay
 
 	public static TooltipOverlay Create (GuiContainer parent, GameManager manager)
 	{
-		var instance = Overlay.Create<TooltipOverlay>(parent, "Tooltip");
-		return instance;
+		return Overlay.Create<TooltipOverlay>(parent, "Tooltip");
 	}
 
 	public IEnumerator Show (string text)
