@@ -67,9 +67,9 @@ namespace Obrerix.Proto
             Container.Visible = false;
         }
 
-        private void OnUpdate(string obj)
+        private void OnUpdate(string text)
         {
-            label.Text = title + ":\n[" + obj + "]";
+            label.Text = title + ":\n[" + text + "]";
         }
 
         private void OnComplete(string text)

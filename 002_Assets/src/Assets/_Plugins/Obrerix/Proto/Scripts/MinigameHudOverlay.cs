@@ -18,8 +18,7 @@ namespace Obrerix.Proto
 
         public static MinigameHudOverlay Create(GuiContainer parent)
         {
-            var result = Create<MinigameHudOverlay>(parent, "MinigameHud");
-            return result;
+            return Create<MinigameHudOverlay>(parent, "MinigameHud");
         }
 
         public void Start()
@@ -45,10 +44,10 @@ namespace Obrerix.Proto
             topBetweenSprite.Y = topRightButton.Bounds.yMax;
             topBetweenSprite.Width = topBetweenSprite.RelativeToAbsolute(new Vector2(1, 0)).x;
 
-            var button1 = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnPause", "btnPauseHit");
-            button1.Bounds = BoundsHelper.Fit(button1.RelativeToAbsolute(Rect.MinMaxRect((topRightButton.RelativeBounds.x + topRightButton.RelativeBounds.xMax) / 2.0f, 0.025f, topRightButton.RelativeBounds.xMax, 0.075f)), button1.OriginalSize, FitType.FitHeightCenter);
-            button1.Z = -0.1f;
-            button1.TouchTap += OnPauseButtonOnTouchRelease;
+            var pauseButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "btnPause", "btnPauseHit");
+            pauseButton.Bounds = BoundsHelper.Fit(pauseButton.RelativeToAbsolute(Rect.MinMaxRect((topRightButton.RelativeBounds.x + topRightButton.RelativeBounds.xMax) / 2.0f, 0.025f, topRightButton.RelativeBounds.xMax, 0.075f)), pauseButton.OriginalSize, FitType.FitHeightCenter);
+            pauseButton.Z = -0.1f;
+            pauseButton.TouchTap += OnPauseButtonOnTouchRelease;
 
             var infoButton = Container.CreateButton(true, Global.Instance.GuiSpriteSheet, "iconInfo", "iconInfoHit");
             infoButton.Bounds = BoundsHelper.Fit(infoButton.RelativeToAbsolute(Rect.MinMaxRect(topRightButton.RelativeBounds.x, 0.025f, (topRightButton.RelativeBounds.x + topRightButton.RelativeBounds.xMax) / 2.0f, 0.075f)), infoButton.OriginalSize, FitType.FitHeightCenter);
