@@ -32,7 +32,7 @@ public class Gui : MonoBehaviour
         camera.depth = 0.0f;
         camera.clearFlags = CameraClearFlags.Depth;
 
-        return (Gui) gameObject.AddComponent<Gui>();
+        return gameObject.AddComponent<Gui>();
     }
 
     public Rect AbsoluteToRelative(Rect rectangle)

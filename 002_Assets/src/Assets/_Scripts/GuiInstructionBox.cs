@@ -15,12 +15,12 @@ public class GuiInstructionBox : GuiContainer
     public static GuiInstructionBox Create(Gui layer, SpriteSheet sheet,
         IList<string> images, IList<string> texts, Action<bool> onComplete)
     {
-        GameObject buttonObject = new GameObject("GuiInstructionBox");
+        GameObject boxObject = new GameObject("GuiInstructionBox");
         
-        GuiInstructionBox button = buttonObject.AddComponent<GuiInstructionBox>();
-        button.InitializeInstructionBox(layer, sheet, images, texts, onComplete);
+        GuiInstructionBox box = boxObject.AddComponent<GuiInstructionBox>();
+        box.InitializeInstructionBox(layer, sheet, images, texts, onComplete);
         
-        return button;
+        return box;
     }
     
     // Public Methods ------------------------------------------------------

@@ -181,10 +181,10 @@ public class GuiLabel : GuiObject
         textBox.Height = 100.0f;
         textBox.FontSize = 16.666666f;
         
-        var childTransform = textBox.gameObject;
+        var textObject = textBox.gameObject;
         
-        childTransform.transform.parent = transform;
-        childTransform.transform.localPosition = Vector3.zero;
+        textObject.transform.parent = transform;
+        textObject.transform.localPosition = Vector3.zero;
     }
 
     protected override void OnSizeChanged()

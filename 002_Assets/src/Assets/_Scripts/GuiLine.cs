@@ -39,9 +39,9 @@ public class GuiLine : GuiObject
     
     public static GuiLine Create(Gui layer)
     {
-        GameObject guiTextObject = new GameObject("GuiLine");
+        GameObject lineObject = new GameObject("GuiLine");
         
-        GuiLine line = guiTextObject.AddComponent<GuiLine>();
+        GuiLine line = lineObject.AddComponent<GuiLine>();
         line.InitializeGuiLine(layer);
         
         return line;
