@@ -25,8 +25,8 @@ public class CreditsMenu : MonoBehaviour
     private GuiButton previousBtn;
     private GuiSprite rodape;
     private GuiContainer root;
-    private float rootHorizontalEnd;
-    private float rootHorizontalStart;
+    private float rootVerticalEnd;
+    private float rootVerticalStart;
     private SpriteSheet sheet;
     private GuiButton nextBtn;
 
@@ -59,8 +59,8 @@ public class CreditsMenu : MonoBehaviour
         // Credits sprite sheet
         sheet = SpriteSheet.Load("Credits/Credits");
 
-        rootHorizontalStart = root.Y;
-        rootHorizontalEnd = 0;
+        rootVerticalStart = root.Y;
+        rootVerticalEnd = 0;
 
         images =
             new string[]
@@ -131,11 +131,11 @@ public class CreditsMenu : MonoBehaviour
 
     private IEnumerator AnimatePartners()
     {
-        var secondInterpolator = Interpolator.Lerp(1f, 0f, 2f);
+        var interpolator = Interpolator.Lerp(1f, 0f, 2f);
 
-        while (secondInterpolator.MoveNext())
+        while (interpolator.MoveNext())
         {
-            var progress = (float) secondInterpolator.Current;
+            var progress = (float) interpolator.Current;
             creditImage.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 1, 6));
             yield return null;
         }
@@ -147,11 +147,11 @@ public class CreditsMenu : MonoBehaviour
         UpdateCreditImage();
 
 		// Animate back from 0 to 1
-		secondInterpolator = Interpolator.Lerp(0f, 1f, 2f);
+		interpolator = Interpolator.Lerp(0f, 1f, 2f);
 
-		while (secondInterpolator.MoveNext())
+		while (interpolator.MoveNext())
 		{
-			var progress = (float) secondInterpolator.Current;
+			var progress = (float) interpolator.Current;
 			creditImage.Alpha = Mathf.Lerp(0, 1, Interpolator.Phase(progress, 1, 6));
 			yield return null;
 		}

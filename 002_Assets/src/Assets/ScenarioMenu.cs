@@ -9,8 +9,8 @@ public class ScenarioMenu : IDisposable
     private readonly GuiCounter counter;
     private readonly GuiContainer frames;
     private readonly GuiContainer root;
-    private readonly float rootHorizontalEnd;
-    private readonly float rootHorizontalStart;
+    private readonly float rootVerticalEnd;
+    private readonly float rootVerticalStart;
     private readonly List<ScenarioInfo> scenarios;
     private readonly SwipeController scroller;
     private float gap;
@@ -22,8 +22,8 @@ public class ScenarioMenu : IDisposable
         root = parent.CreateContainer();
         root.name = "ScenarioMenu";
         root.RelativeBounds = new Rect(0, 1, 0, 0);
-        rootHorizontalStart = root.Y;
-        rootHorizontalEnd = 0;
+        rootVerticalStart = root.Y;
+        rootVerticalEnd = 0;
 
         frames = root.CreateContainer();
         frames.name = "ScenarioFrames";
@@ -80,7 +80,7 @@ public class ScenarioMenu : IDisposable
     public void Animate(float progress)
     {
         progress = Mathf.Clamp(progress, 0, 1);
-        root.Y = Mathf.Lerp(rootHorizontalStart, rootHorizontalEnd, progress);
+        root.Y = Mathf.Lerp(rootVerticalStart, rootVerticalEnd, progress);
     }
 
     public void Dispose()
@@ -216,11 +216,11 @@ public class ScenarioMenu : IDisposable
             remove { frame.TouchTap -= value; }
         }
 
-        private void thumbnail_OnLocalized(string obj)
+        private void thumbnail_OnLocalized(string language)
         {
             if (thumbnailPathBase != null)
             {
-                thumbnail.SetTexture(Resources.Load<Texture2D>(thumbnailPathBase + "_" + obj));   
+                thumbnail.SetTexture(Resources.Load<Texture2D>(thumbnailPathBase + "_" + language));   
             }
         }
 

@@ -5,8 +5,8 @@ using UnityEngine;
 public class SettingsMenu
 {
     private readonly GuiContainer root;
-    private float rootHorizontalEnd;
-    private float rootHorizontalStart;
+    private float rootVerticalEnd;
+    private float rootVerticalStart;
     private GuiSlider volumeSlider;
     private List<GuiButton> languageSprites = new List<GuiButton>();
 
@@ -15,8 +15,8 @@ public class SettingsMenu
         root = parent.CreateContainer();
         root.name = "SettingsMenu";
         root.RelativeBounds = new Rect(0, 1, 0, 0);
-        rootHorizontalStart = root.Y;
-        rootHorizontalEnd = 0;
+        rootVerticalStart = root.Y;
+        rootVerticalEnd = 0;
 
         Rect linePosition = root.RelativeToAbsolute(Rect.MinMaxRect(0, 0.1f, 1, 1));
         linePosition = BoundsHelper.Padding(linePosition, 50);
@@ -87,7 +87,7 @@ public class SettingsMenu
     public void Animate(float progress)
     {
         progress = Mathf.Clamp(progress, 0, 1);
-        root.Y = Mathf.Lerp(rootHorizontalStart, rootHorizontalEnd, progress);
+        root.Y = Mathf.Lerp(rootVerticalStart, rootVerticalEnd, progress);
     }
 
     private void ChangeLanguage(int index)
