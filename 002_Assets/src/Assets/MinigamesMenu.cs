@@ -11,8 +11,8 @@ public class MinigamesMenu
     private readonly GuiContainer frames;
     private readonly List<MinigameFrame> frameList = new List<MinigameFrame>();
     private readonly GuiContainer root;
-    private readonly float rootHorizontalEnd;
-    private readonly float rootHorizontalStart;
+    private readonly float rootVerticalEnd;
+    private readonly float rootVerticalStart;
     private readonly SwipeController scroller;
     private float gap;
     public bool draggable;
@@ -23,8 +23,8 @@ public class MinigamesMenu
         root.name = "MinigamesMenu";
         root.RelativeBounds = new Rect(0, 1, 0, 0);
 
-        rootHorizontalStart = root.Y;
-        rootHorizontalEnd = 0;
+        rootVerticalStart = root.Y;
+        rootVerticalEnd = 0;
 
         frames = root.CreateContainer();
         frames.name = "MinigamesFrames";
@@ -38,10 +38,10 @@ public class MinigamesMenu
 
         for (var i = 0; i < minigames.Count; i++)
         {
-            var scenarioFrame = new MinigameFrame(frames, i, firstFrameRect, gap, minigames[i].ThumbImage, minigames[i].Name, 0);
+            var minigameFrame = new MinigameFrame(frames, i, firstFrameRect, gap, minigames[i].ThumbImage, minigames[i].Name, 0);
             var currentIndex = i;
-            scenarioFrame.TouchTap += () => ScenarioTap(currentIndex);
-            frameList.Add(scenarioFrame);
+            minigameFrame.TouchTap += () => MinigameTap(currentIndex);
+            frameList.Add(minigameFrame);
         }
 
         counter = root.CreateCounter(true, MonoSingleton<Global>.Instance.GuiSpriteSheet, "pageInactive", "pageActive", 15);
@@ -63,12 +63,12 @@ public class MinigamesMenu
         set { root.Visible = value; }
     }
 
-    public event Action<int> ChooseScenario;
+    public event Action<int> ChooseMinigame;
 
     public void Animate(float progress)
     {
         progress = Mathf.Clamp(progress, 0, 1);
-        root.Y = Mathf.Lerp(rootHorizontalStart, rootHorizontalEnd, progress);
+        root.Y = Mathf.Lerp(rootVerticalStart, rootVerticalEnd, progress);
     }
 
     public void ResetPosition()
@@ -109,10 +109,10 @@ public class MinigamesMenu
         scroller.Dispose();
     }
 
-    private void ScenarioTap(int currentIndex)
+    private void MinigameTap(int currentIndex)
     {
         if (!scroller.GetIsAtRest()) return;
-        SystemHelper.Run(ChooseScenario, currentIndex);
+        SystemHelper.Run(ChooseMinigame, currentIndex);
     }
 
     private class MinigameFrame
@@ -173,11 +173,11 @@ public class MinigamesMenu
             }
         }
 
-        private void LocalizeThumbnail(string obj)
+        private void LocalizeThumbnail(string language)
         {
             if (thumbnailPathBase != null)
             {
-                thumbnail.SetTexture(Resources.Load<Texture2D>(thumbnailPathBase + "_" + obj));
+                thumbnail.SetTexture(Resources.Load<Texture2D>(thumbnailPathBase + "_" + language));
             }
         }
     }

@@ -225,7 +225,7 @@ public class SceneMenu : MonoBehaviour
         this.creditsMenu.Initialize(this.root);
         this.settingsMenu = new SettingsMenu(this.root);
         this.minigamesMenu = new MinigamesMenu(this.root, this.minigameIndex.Minigames);
-        this.minigamesMenu.ChooseScenario += this.scenarioMenu_ChooseMinigame;
+        this.minigamesMenu.ChooseMinigame += this.minigamesMenu_ChooseMinigame;
         this.topMenu = new TopMenu(this.root);
         this.topMenu.Back += () => this.StartCoroutine(this.AnimateBack());
         this.topMenu.Credits += delegate {
@@ -255,7 +255,7 @@ public class SceneMenu : MonoBehaviour
         this.minigamesMenu.Update();
     }
 
-    private void scenarioMenu_ChooseMinigame(int index)
+    private void minigamesMenu_ChooseMinigame(int index)
     {
         if (this.minigameIndex.Minigames.Count == 0) {
             return;
