@@ -24,8 +24,8 @@ public class SceneLanguage : MonoBehaviour
 		titleHelper.Alpha = progress;
 		textHelp.Alpha = progress;
 
-		foreach (var language in languageSprites) {
-			language.Alpha = progress;
+		foreach (var button in languageSprites) {
+			button.Alpha = progress;
 		}
 	}
 
@@ -92,8 +92,8 @@ public class SceneLanguage : MonoBehaviour
 		slots = BoundsHelper.Padding (root.RelativeToAbsolute (slots), 50f);
 		for (var l = 0; l < Global.Languages.Length; ++l) {
 			int index = l;
-			var sprite = "btnOptLanguage" + (Global.Languages [l]).ToUpperInvariant ();
-			var button = root.CreateButton (true, Global.Instance.GuiSpriteSheet, sprite, sprite + "Hit");
+			var spriteName = "btnOptLanguage" + (Global.Languages [l]).ToUpperInvariant ();
+			var button = root.CreateButton (true, Global.Instance.GuiSpriteSheet, spriteName, spriteName + "Hit");
 			button.Bounds = BoundsHelper.Fit (BoundsHelper.Padding (BoundsHelper.Cell (BoundsHelper.Padding (BoundsHelper.Cell (slots, 1, 3, 0), 50), Global.Languages.Length, 1, l), 5), button.OriginalSize, FitType.BestFit, 1);
 			button.TouchTap += () => {
 				ChooseLanguage (index);

@@ -80,18 +80,18 @@ public class SceneResults : MonoBehaviour
         this.scroller.Add(graph);
         graph.Bounds = BoundsHelper.PaddingRelative(bounds, 0.05f);
         int i = 0;
-        foreach (var vector in graph.Corners) {
-            float num2 = 15f;
+        foreach (var corner in graph.Corners) {
+            float radius = 15f;
             var sprite = this.scroller.CreateSprite(false, Global.Instance.GuiSpriteSheet, "roundColor");
-            sprite.Bounds = new Rect(vector.x - num2, vector.y - num2, num2 * 2f, num2 * 2f);
+            sprite.Bounds = new Rect(corner.x - radius, corner.y - radius, radius * 2f, radius * 2f);
             sprite.Color = Colors[i % Colors.Length];
             i++;
         }
-        foreach (var vector2 in graph.InnerCorners) {
-            float num4 = 7.5f;
-            var sprite2 = this.scroller.CreateSprite(false, Global.Instance.GuiSpriteSheet, "spotResultTag");
-            sprite2.Bounds = new Rect(vector2.x - num4, vector2.y - num4, num4 * 2f, num4 * 2f);
-            sprite2.Z = -0.1f;
+        foreach (var innerCorner in graph.InnerCorners) {
+            float spotRadius = 7.5f;
+            var spot = this.scroller.CreateSprite(false, Global.Instance.GuiSpriteSheet, "spotResultTag");
+            spot.Bounds = new Rect(innerCorner.x - spotRadius, innerCorner.y - spotRadius, spotRadius * 2f, spotRadius * 2f);
+            spot.Z = -0.1f;
         }
     }
 
