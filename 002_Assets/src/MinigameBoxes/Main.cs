@@ -111,7 +111,7 @@ namespace MinigameBoxes
         {
             if (!cooldown)
             {
-                playerScript.grabed = false; //to let the dragger end up dragging it
+                playerScript.grabLocked = false; //to let the dragger end up dragging it
                 Score += PenaltyPoints;
                 CreateTextFX(playObject, PenaltyPoints.ToString());
                 cooldown = true;
@@ -144,7 +144,7 @@ namespace MinigameBoxes
         private void ResetPlayerObject(PlayObject playObject)
         {
             //set new playerObject
-            playerScript.grabed = true;
+            playerScript.grabLocked = true;
             playerScript.CollisionEvent -= CollisionEventHandler;
             playerScript.TriggerEvent -= TriggerEventHandler;
             dragger = null;
@@ -264,7 +264,7 @@ namespace MinigameBoxes
             {
                 var targetCollider = Physics2D.OverlapPoint(worldPosition);
                 if (targetCollider != null && (targetCollider.gameObject.name.Contains("PlayObject")
-                                               && !targetCollider.GetComponent<PlayObject>().grabed))
+                                               && !targetCollider.GetComponent<PlayObject>().grabLocked))
                 {
                     dragger = new RigidbodyDragger
                     {

@@ -8,7 +8,7 @@ namespace MinigameBoxes
         public Action<PlayObject, Collision2D> CollisionEvent;
         public Action<PlayObject, Collider2D> TriggerEvent;
 
-        public bool grabed;
+        public bool grabLocked;
 
         private void OnCollisionEnter2D(Collision2D other)
         {
@@ -24,7 +24,7 @@ namespace MinigameBoxes
 
         private void Start()
         {
-            grabed = false;
+            grabLocked = false;
         }
 
         private void Update()
