@@ -30,7 +30,7 @@ namespace MinigameHangingMan {
     private GuiSprite exitButton;
     private GuiSprite hangmanSprite;
     private GuiLabel hintLabel;
-    private int lives;
+    private int mistakes;
     private SpriteInfo neutralSprite;
     private int questionToDo;
     private int rightLettersCount;
@@ -109,7 +109,7 @@ namespace MinigameHangingMan {
       exitButton.Visible = true;
       CleanWordLetter();
       CreateWordLabel();
-      lives = 0;
+      mistakes = 0;
       rightLettersCount = 0;
     }
 
@@ -140,7 +140,7 @@ namespace MinigameHangingMan {
     }
 
     private void Start() {
-      lives = 0;
+      mistakes = 0;
 
       HangManGUI = SpriteSheet.Load(HangmanGUITexture, HangmanGUITextureData.text);
       correctSprite = HangManGUI.GetSpriteInfo("correct");
@@ -295,9 +295,9 @@ namespace MinigameHangingMan {
       }
       else {
         k.Sprite.SetSprite(wrongSprite);
-        lives++;
-        hangmanSprite.Sprite.SetSprite(HangManGUI, "hangman" + lives);
-        if (lives > 5) {
+        mistakes++;
+        hangmanSprite.Sprite.SetSprite(HangManGUI, "hangman" + mistakes);
+        if (mistakes > 5) {
           EndQuestion();
         }
       }
