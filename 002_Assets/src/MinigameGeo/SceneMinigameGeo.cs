@@ -158,15 +158,15 @@ namespace MinigameGeo {
         Markers.SetWrongMarker(answerPosition);
         Markers.SetLine(correctPosition, answerPosition, distance, EarthCollider.radius);
 
-        int distanceMeters = Mathf.RoundToInt(distance);
+        int distanceKm = Mathf.RoundToInt(distance);
 
-        infoMessage.Text = "You missed the location by " + distanceMeters + "kms!";
+        infoMessage.Text = "You missed the location by " + distanceKm + "kms!";
         infoMessage.Color = WrongColor;
 
-        errorDistance += distanceMeters;
+        errorDistance += distanceKm;
 
-        if (distanceMeters < MaxQuestionErrorDistance) {
-          score += (1f - distanceMeters / (float) MaxQuestionErrorDistance) / questions.Count;
+        if (distanceKm < MaxQuestionErrorDistance) {
+          score += (1f - distanceKm / (float) MaxQuestionErrorDistance) / questions.Count;
         }
       } else {
         score += 1f / questions.Count;
