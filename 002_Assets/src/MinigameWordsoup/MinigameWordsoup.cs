@@ -25,7 +25,7 @@ namespace MinigameWordsoup
 
         public WordsoupQuizData quizData;
 
-        private SpriteSheet crossedWordSheet;
+        private SpriteSheet wordsoupSheet;
 
         private MinigameWordsoup.GameState currentState;
 
@@ -88,7 +88,7 @@ namespace MinigameWordsoup
         {
             if (this.root != null)
             {
-                Destroy(((Component)this.root).gameObject);
+                Destroy(this.root.gameObject);
             }
             if (MonoSingleton<InputManager>.InstanceWithoutCreate != null)
             {
@@ -189,19 +189,19 @@ namespace MinigameWordsoup
         [UsedImplicitly]
         private void Start()
         {
-            crossedWordSheet = SpriteSheet.Load(WordsoupGuiTexture, WordsoupGuiData.text);
+            wordsoupSheet = SpriteSheet.Load(WordsoupGuiTexture, WordsoupGuiData.text);
             this.root = MonoSingleton<Global>.Instance.Gui.Window.CreateContainer();
             this.root.name = "MainInterface";
-            var background = this.root.CreateSprite(true, this.crossedWordSheet, "background");
+            var background = this.root.CreateSprite(true, this.wordsoupSheet, "background");
             background.Z = 5f;
             background.Bounds = background.RelativeToAbsolute(Rect.MinMaxRect(0, 0, 1, 1));
 
-            wordsoupBoard = WordsoupBoard.Create(MonoSingleton<Global>.Instance.Gui, this.crossedWordSheet, MonoSingleton<Global>.Instance.FontNormal, this.quizData);
+            wordsoupBoard = WordsoupBoard.Create(MonoSingleton<Global>.Instance.Gui, this.wordsoupSheet, MonoSingleton<Global>.Instance.FontNormal, this.quizData);
             root.Add(wordsoupBoard);
             wordsoupBoard.Z = 2f;
             var maxX = wordsoupBoard.AbsoluteToRelative(wordsoupBoard.BoardBounds).xMax;
             this.wordList = this.root.CreateWordList(
-                this.crossedWordSheet, 
+                this.wordsoupSheet, 
                 MonoSingleton<Global>.Instance.FontNormal, 
                 "slice", 
                 "roundbullet", 
@@ -209,7 +209,7 @@ namespace MinigameWordsoup
                 maxX + 0.05f,
                 this.quizData.questions.Select(question => question.Tip).ToArray());
 
-            this.exitButton = this.root.CreateSprite(true, this.crossedWordSheet, "btn_Exit");
+            this.exitButton = this.root.CreateSprite(true, this.wordsoupSheet, "btn_Exit");
             this.exitButton.Bounds = BoundsHelper.Fit(BoundsHelper.Padding(this.exitButton.RelativeToAbsolute(Rect.MinMaxRect(0, 0, 1, 1)), 50), this.exitButton.OriginalSize, FitType.BottomRight, 2);
             this.exitButton.TouchTap += this.OnExitButtonTap;
             this.exitButton.Visible = true;

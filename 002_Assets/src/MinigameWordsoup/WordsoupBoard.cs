@@ -28,9 +28,9 @@ namespace MinigameWordsoup
         public static WordsoupBoard Create(Gui layer, SpriteSheet sheet, SpriteFont font, WordsoupQuizData quizData)
         {
             var go = new GameObject("CrosswordsBoard");
-            var crosswordsBoard = go.AddComponent<WordsoupBoard>();
-            crosswordsBoard.InitializeCrosswordsBoard(layer, sheet, font, quizData);
-            return crosswordsBoard;
+            var wordsoupBoard = go.AddComponent<WordsoupBoard>();
+            wordsoupBoard.InitializeWordsoupBoard(layer, sheet, font, quizData);
+            return wordsoupBoard;
         }
         
         public bool CheckAnswer(WordsoupQuestionData question)
@@ -136,7 +136,7 @@ namespace MinigameWordsoup
             return word.ToString();
         }
 
-        private void InitializeCrosswordsBoard(Gui layer, SpriteSheet sheet, SpriteFont font, WordsoupQuizData quizData)
+        private void InitializeWordsoupBoard(Gui layer, SpriteSheet sheet, SpriteFont font, WordsoupQuizData quizData)
         {
             this.InitializeGuiObject(layer, true);
             this.cols = quizData.cols;
