@@ -334,17 +334,17 @@ namespace MinigameLabyrinth
             }
         }
 
-        private void TriggerHandler(TriggerScript obj, GameObject other)
+        private void TriggerHandler(TriggerScript trigger, GameObject other)
         {
-            if (currentTrigger == obj.TriggerID)
+            if (currentTrigger == trigger.TriggerID)
             {
-                if (!obj.Found)
+                if (!trigger.Found)
                 {
-                    Debug.Log("Reached Level" + obj.TriggerID + ": " + other.name);
+                    Debug.Log("Reached Level" + trigger.TriggerID + ": " + other.name);
                     currentTrigger++;
-                    obj.Found = true;
+                    trigger.Found = true;
                     Action callback = currentTrigger >= 6 ? () => ReturnToGame() : (Action)null;
-                    StartCoroutine(MessageThePlayer(obj.Message, obj.audio, callback));
+                    StartCoroutine(MessageThePlayer(trigger.Message, trigger.audio, callback));
                 }
                 else
                 {
