@@ -94,9 +94,9 @@ namespace MinigameBoxes
             exitButton.Localizable = true;
         }
 
-        private void ExitConfirmation(bool obj)
+        private void ExitConfirmation(bool confirmed)
         {
-            if (!obj)
+            if (!confirmed)
                 return;
 
             Minigames.ResumeGame();

@@ -176,8 +176,8 @@ namespace MinigameGeo {
       }
     }
 
-    private void ExitConfirmation(bool obj) {
-      if (!obj)
+    private void ExitConfirmation(bool confirmed) {
+      if (!confirmed)
         return;
 
       Minigames.SetValue("cultureScore", score);

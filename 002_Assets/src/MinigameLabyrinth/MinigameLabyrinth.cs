@@ -164,9 +164,9 @@ namespace MinigameLabyrinth
             this.speech = SpeechOverlay.Create(this.root);
         }
 
-        private void ExitConfirmation(bool obj)
+        private void ExitConfirmation(bool confirmed)
         {
-            if (obj)
+            if (confirmed)
             {
                 this.timer = 180;
                 this.ReturnToGame();

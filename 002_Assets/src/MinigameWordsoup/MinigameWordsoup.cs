@@ -70,9 +70,9 @@ namespace MinigameWordsoup
             this.line.Z = 2f;
         }
 
-        private void ExitConfirmation(bool obj)
+        private void ExitConfirmation(bool confirmed)
         {
-            if (!obj)
+            if (!confirmed)
             {
                 return;
             }
